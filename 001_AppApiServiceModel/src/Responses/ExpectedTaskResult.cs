@@ -1,0 +1,42 @@
+using System;
+using AppApi.ServiceModel.Requests;
+
+namespace AppApi.ServiceModel.Responses
+{
+    public class ExpectedTaskResult 
+    {
+        public string taskId { get; set; }
+        public string visitId { get; set; }
+        public DateTime? sentDate { get; set; }
+
+        public ExpectedTaskResult()
+            : base()
+        {
+            sentDate = null;
+        }
+
+        public override int GetHashCode()
+        {
+            return ((this.taskId ?? string.Empty) + (this.visitId ?? string.Empty)).GetHashCode();
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (this == obj)
+                return true;
+
+            if (obj == null)
+                return false;
+
+            if (obj.GetType() != GetType())
+                return false;
+
+            return obj.GetHashCode() == GetHashCode();
+        }
+
+        public bool Sent()
+        {
+            return sentDate.HasValue;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using AppApi.ServiceModel.Responses;
+using ServiceStack;
+using ServiceStack.ServiceHost;
+
+namespace AppApi.ServiceModel.Requests
+{
+    [RouteAttribute("/visits/{visitId}/taskresults/photo/", "POST")]
+    public class AddPhotoTaskResult : IReturn<PhotoTaskResult>
+    {
+        public AddPhotoTaskResult()
+        {
+        }
+
+        public AddPhotoTaskResult(PhotoTaskResult resultToAdd)
+        {
+            result = resultToAdd;
+        }
+
+        public PhotoTaskResult result { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace AppApi.ServiceModel.Responses
+{
+    public class SignTask : BaseTask
+    {
+        public SignTask ()
+            : base ("sign")
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using SQLite;
+
+namespace SyteNo.Classfiles.SQLite
+{
+    class DBUser
+    {
+        [PrimaryKey, AutoIncrement]
+        public string userId { get; set; }
+        public string userName { get; set; }
+    }
+}
