@@ -1,0 +1,77 @@
+// Stand-in for Mono.Android: Android.OS (bundle, wake locks, external storage) and namespaces used for nothing.
+using System;
+using Android.Host;
+
+namespace Android.OS
+{
+    public class Bundle
+    {
+    }
+
+    [Flags]
+    public enum WakeLockFlags
+    {
+        ScreenDim = 0x6,
+        Full = 0x1a,
+        AcquireCausesWakeup = 0x10000000
+    }
+
+    public class PowerManager
+    {
+        public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag)
+        {
+            return new WakeLock();
+        }
+
+        public class WakeLock
+        {
+            public bool IsHeld { get; private set; }
+
+            public void Acquire()
+            {
+                IsHeld = true;
+            }
+
+            public void Release()
+            {
+                IsHeld = false;
+            }
+        }
+    }
+
+    public static class Environment
+    {
+        public static readonly string DirectoryPictures = "Pictures";
+
+        /// <summary>external storage lies below the device's data folder</summary>
+        public static Java.IO.File GetExternalStoragePublicDirectory(string type)
+        {
+            return new Java.IO.File(System.IO.Path.Combine(Device.DataDir, "sdcard", type));
+        }
+    }
+}
+
+namespace Android.Telephony { }
+namespace Android.Media { }
+namespace Android.Net.Wifi { }
+namespace Java.Net { }
+
+namespace Java.IO
+{
+    public class File
+    {
+        public File(string path)
+        {
+            Path = path;
+        }
+
+        public string Path { get; private set; }
+    }
+}
+
+namespace Java.Lang
+{
+    public interface ICharSequence
+    {
+    }
+}
