@@ -126,8 +126,15 @@ namespace ServiceStack.ServiceClient.Web
             bool ok = true;
             var filled = Regex.Replace(path, @"\{(\w+)\}", m =>
             {
-                var property = request.GetType().GetProperties().FirstOrDefault(p => string.Equals(p.Name, m.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
-                var value = property == null ? null : property.GetValue(request);
+                // the variable from the request, else from an object it carries (the result of an Add...Result request)
+                var owner = request;
+                var property = Property(owner, m.Groups[1].Value);
+                if (property == null)
+                {
+                    owner = request.GetType().GetProperties().Select(p => p.GetValue(request)).FirstOrDefault(v => v != null && Property(v, m.Groups[1].Value) != null);
+                    property = owner == null ? null : Property(owner, m.Groups[1].Value);
+                }
+                var value = property == null ? null : property.GetValue(owner);
                 if (value == null)
                 {
                     ok = false;
@@ -139,6 +146,11 @@ namespace ServiceStack.ServiceClient.Web
             used = names;
             complete = ok;
             return filled;
+        }
+
+        static PropertyInfo Property(object owner, string name)
+        {
+            return owner.GetType().GetProperties().FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
         }
 
         static string Format(object value)

@@ -1,10 +1,6 @@
 // Stand-in for ServiceStack v3: the route attribute and the IReturn markers of the request DTOs.
 using System;
 
-namespace ServiceStack
-{
-}
-
 namespace ServiceStack.ServiceHost
 {
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -234,7 +234,7 @@ namespace Shared
                         //-------------ENDE PROJEKTE--------
 
                         //----------Aufgaben---------------------------
-                        AppApi.ServiceModel.Responses.BaseTask[] baseTasks = proj.availableTasks;
+                        IList<AppApi.ServiceModel.Responses.BaseTask> baseTasks = proj.availableTasks;
                         foreach (AppApi.ServiceModel.Responses.BaseTask baseTask in baseTasks)
                         {
                             if (loginActivity != null)
@@ -450,7 +450,7 @@ namespace Shared
                             jobsInActive = client.Get(new GetAllJobsInActive());
                             visitsWithFilterOpen = client.Get(new GetAllVisits()
                             {
-                                visitStateFilter = AppApi.ServiceModel.Requests.VisitStateFilter.IsNotFinalFilter
+                                visitStateFilter = AppApi.ServiceModel.Requests.VisitStateFilter.All
                             });
                         }
                         catch (SQLiteException exc)
@@ -1324,7 +1324,7 @@ namespace Shared
                     //aktuell - Besuche
                     IList<AppApi.ServiceModel.Responses.Visit> visRes = client.Get(new GetAllVisits()
                     {
-                        visitStateFilter = AppApi.ServiceModel.Requests.VisitStateFilter.IsNotFinalFilter
+                        visitStateFilter = AppApi.ServiceModel.Requests.VisitStateFilter.All
                     });
                     //ab hier für offline
                     if (loginActivity != null)

@@ -115,7 +115,7 @@ namespace Shared {
 			}
 
 			//cache settings (used in ExecuteUpload
-            this.settings = settings;
+            this.settings.ConnectionOption = settings.ConnectionOption;
             this.worker.RunWorkerAsync();
 
 			return true;
@@ -203,7 +203,7 @@ namespace Shared {
 		
 		JsonServiceClient client;
 		RequestFactory factory;
-        UploadSettings settings;
+        UploadSettings settings = new UploadSettings();
 		AuthRequest auth;
 		
 		//worker

@@ -227,7 +227,7 @@ namespace Shared
 
 		#region Request Generierung
 
-		AddVisit CreateAddVisitRequest(int userId)
+		internal AddVisit CreateAddVisitRequest(int userId)
 		{
 			AddVisit request = new AddVisit(new Visit()
 			{
@@ -248,7 +248,7 @@ namespace Shared
 			return request;
 		}
 
-		AddQuestionTaskResult CreateAddQuestionTaskResult(string taskId)
+		internal AddQuestionTaskResult CreateAddQuestionTaskResult(string taskId)
 		{
 			var task = new QuestionTaskResult();
 			task.visitId = visit.visitId;
@@ -316,7 +316,7 @@ namespace Shared
 			return new AddQuestionTaskResult(task);
 		}
 
-		AddSignTaskResult CreateAddSignTaskResult(string taskId)
+		internal AddSignTaskResult CreateAddSignTaskResult(string taskId)
 		{
 			var task = new SignTaskResult();
 			task.visitId = visit.visitId;
@@ -333,7 +333,7 @@ namespace Shared
 			return new AddSignTaskResult(task);
 		}
 
-		AddPhotoTaskResult CreateAddPhotoTaskResult(string taskId)
+		internal AddPhotoTaskResult CreateAddPhotoTaskResult(string taskId)
 		{
 			var task = new PhotoTaskResult();
 			task.visitId = visit.visitId;
@@ -399,7 +399,7 @@ namespace Shared
 
 		#region Datenbankanbindung write
 
-		private void MarkVisitSent(DateTime sentDate, string visitId)
+		internal void MarkVisitSent(DateTime sentDate, string visitId)
 		{
 			visit.sentDate = sentDate;
 			visit.visitId = visitId;
@@ -438,7 +438,7 @@ namespace Shared
 			}
 		}
 
-		void MarkTaskSent(string taskId, DateTime sentDate)
+		internal void MarkTaskSent(string taskId, DateTime sentDate)
 		{
 			var task = tasks.Where(x => x.taskId == taskId).FirstOrDefault();
 

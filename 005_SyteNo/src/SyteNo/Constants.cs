@@ -12,7 +12,6 @@ using Android.Content;
 using ServiceStack.ServiceClient.Web;
 using ServiceStack.Common.Web;
 using ServiceStack.ServiceInterface;
-using AppApi.ServiceModel.Job;
 
 namespace SyteNo
 {

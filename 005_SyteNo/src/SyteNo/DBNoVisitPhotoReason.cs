@@ -1,11 +1,9 @@
-using System.Json;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using AndroidApp;
 using ServiceStack;
 using SQLite;
 

@@ -1,4 +1,3 @@
-using System.Json;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -6,8 +5,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using AndroidApp;
-using AppApi.Task.ServiceModel.AndroApp;
 using SyteNo.Classfiles;
 using SyteNo.Classfiles.SQLite;
 using ServiceStack;

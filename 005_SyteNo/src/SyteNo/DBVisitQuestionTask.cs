@@ -1,12 +1,10 @@
 using System;
-using System.Json;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using AndroidApp;
 using SyteNo.Classfiles;
 using SyteNo.Classfiles.SQLite;
 using ServiceStack;

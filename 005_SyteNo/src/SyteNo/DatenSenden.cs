@@ -16,7 +16,6 @@ using Android.OS;
 using Android.Preferences;
 using Android.Views;
 using Android.Widget;
-using AppApi.ServiceModel.Android.Helpers;
 using AppApi.ServiceModel.Requests;
 using AppApi.ServiceModel.Responses;
 using SyteNo.Classfiles.SQLite;
@@ -1224,7 +1223,7 @@ namespace SyteNo
 
                                     try
                                     {
-                                        finishedVisit = client.Get<AppApi.ServiceModel.Responses.Visit>(new AppApi.ServiceModel.Requests.GetVisit { visitStateFilter = AppApi.ServiceModel.Requests.VisitStateFilter.Finished, visitId = visit.visitId });
+                                        finishedVisit = client.Get<AppApi.ServiceModel.Responses.Visit>(new AppApi.ServiceModel.Requests.GetVisit { visitStateFilter = AppApi.ServiceModel.Requests.VisitStateFilter.FinishedOnly, visitId = visit.visitId });
                                     }
                                     catch (Exception) { }
 

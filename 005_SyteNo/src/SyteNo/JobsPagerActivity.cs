@@ -20,7 +20,6 @@ using Android.Graphics;
 using ServiceStack.Common.Web;
 using ServiceStack.ServiceInterface;
 using SyteNo.Classfiles.Controller;
-using SyteNo.Scan3D;
 
 namespace SyteNo
 {

@@ -51,10 +51,11 @@ namespace Android.OS
     }
 }
 
-namespace Android.Telephony { }
-namespace Android.Media { }
-namespace Android.Net.Wifi { }
-namespace Java.Net { }
+// namespaces the app imports and uses nothing from (a namespace exists in an assembly only through a type in it)
+namespace Android.Telephony { internal static class Namespace { } }
+namespace Android.Media { internal static class Namespace { } }
+namespace Android.Net.Wifi { internal static class Namespace { } }
+namespace Java.Net { internal static class Namespace { } }
 
 namespace Java.IO
 {

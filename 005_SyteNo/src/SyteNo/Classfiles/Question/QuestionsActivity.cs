@@ -14,6 +14,7 @@ using Android.Preferences;
 using SyteNo.Classfiles.Task;
 using Shared;
 using Android.Support.V4.App;
+using Environment = System.Environment;
 
 namespace SyteNo.Classfiles.Question
 {

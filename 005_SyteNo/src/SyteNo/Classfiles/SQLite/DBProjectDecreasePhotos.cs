@@ -1,0 +1,12 @@
+using SQLite;
+
+namespace SyteNo.ClassFiles.SQLite
+{
+    public class DBProjectDecreasePhotos
+    {
+        [PrimaryKey, AutoIncrement]
+        public int dbDecreasePhotosId { get; set; }
+        public string projectId { get; set; }
+        public bool decreasePhotos { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using SQLite;
+
+namespace SyteNo.ClassFiles.SQLite
+{
+    public class DBQuestionStandardValue
+    {
+        [PrimaryKey, AutoIncrement]
+        public int dbStandardValueId { get; set; }
+        public string questionId { get; set; }
+        public string standardValue { get; set; }
+    }
+}

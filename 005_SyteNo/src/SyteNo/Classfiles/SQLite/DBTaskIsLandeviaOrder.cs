@@ -1,0 +1,14 @@
+using SQLite;
+
+namespace SyteNo.ClassFiles.SQLite
+{
+    public class DBTaskIsLandeviaOrder
+    {
+        [PrimaryKey, AutoIncrement]
+        public int dbTaskIsLandeviaOrderId { get; set; }
+        public string projektID { get; set; }
+        public string taskID { get; set; }
+        public bool bestellliste_landevia { get; set; }
+        public bool bestellmengen_anzeigen { get; set; }
+    }
+}
