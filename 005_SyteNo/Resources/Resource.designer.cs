@@ -38,8 +38,8 @@ namespace SyteNo
 			public const int btnAlle = 2130968629;
 			// aapt resource value: 0x7f040000
 			public const int btnBackCreateVisit = 2130968576;
-			// aapt resource value: 0x7f040060
-			public const int btnBackTasks = 2130968672;
+			// aapt resource value: 0x7f040061
+			public const int btnBackTasks = 2130968673;
 			// aapt resource value: 0x7f040014
 			public const int btnBesuche = 2130968596;
 			// aapt resource value: 0x7f040031
@@ -58,8 +58,8 @@ namespace SyteNo
 			public const int btnDatenSenden = 2130968583;
 			// aapt resource value: 0x7f040039
 			public const int btnErledigt = 2130968633;
-			// aapt resource value: 0x7f040063
-			public const int btnFinishVisit = 2130968675;
+			// aapt resource value: 0x7f040064
+			public const int btnFinishVisit = 2130968676;
 			// aapt resource value: 0x7f040010
 			public const int btnHome = 2130968592;
 			// aapt resource value: 0x7f040037
@@ -96,14 +96,16 @@ namespace SyteNo
 			public const int edtContactFunction = 2130968580;
 			// aapt resource value: 0x7f040003
 			public const int edtContactPerson = 2130968579;
-			// aapt resource value: 0x7f040051
-			public const int edtEndTime = 2130968657;
-			// aapt resource value: 0x7f04004c
-			public const int edtNumberAnswer = 2130968652;
-			// aapt resource value: 0x7f040050
-			public const int edtStartTime = 2130968656;
 			// aapt resource value: 0x7f04004d
-			public const int edtTextAnswer = 2130968653;
+			public const int edtDecimalAnswer = 2130968653;
+			// aapt resource value: 0x7f040052
+			public const int edtEndTime = 2130968658;
+			// aapt resource value: 0x7f04004c
+			public const int edtIntegerAnswer = 2130968652;
+			// aapt resource value: 0x7f040051
+			public const int edtStartTime = 2130968657;
+			// aapt resource value: 0x7f04004e
+			public const int edtTextAnswer = 2130968654;
 			// aapt resource value: 0x7f04002d
 			public const int edtxtmarkt = 2130968621;
 			// aapt resource value: 0x7f040006
@@ -112,28 +114,28 @@ namespace SyteNo
 			public const int headerBackArrow_sendData = 2130968587;
 			// aapt resource value: 0x7f04002b
 			public const int imgArrow = 2130968619;
-			// aapt resource value: 0x7f04005b
-			public const int imgEditVisit = 2130968667;
+			// aapt resource value: 0x7f04005c
+			public const int imgEditVisit = 2130968668;
 			// aapt resource value: 0x7f040012
 			public const int imgInfo = 2130968594;
 			// aapt resource value: 0x7f04002a
 			public const int imgjobhead = 2130968618;
-			// aapt resource value: 0x7f040053
-			public const int imgqueshead = 2130968659;
+			// aapt resource value: 0x7f040054
+			public const int imgqueshead = 2130968660;
 			// aapt resource value: 0x7f040032
 			public const int imgsearch = 2130968626;
-			// aapt resource value: 0x7f040059
-			public const int lblClient = 2130968665;
 			// aapt resource value: 0x7f04005a
-			public const int lblComment = 2130968666;
-			// aapt resource value: 0x7f040058
-			public const int lblDateAndType = 2130968664;
+			public const int lblClient = 2130968666;
+			// aapt resource value: 0x7f04005b
+			public const int lblComment = 2130968667;
+			// aapt resource value: 0x7f040059
+			public const int lblDateAndType = 2130968665;
+			// aapt resource value: 0x7f040056
+			public const int lblTaskDescription = 2130968662;
 			// aapt resource value: 0x7f040055
-			public const int lblTaskDescription = 2130968661;
-			// aapt resource value: 0x7f040054
-			public const int lblTitle = 2130968660;
-			// aapt resource value: 0x7f04004f
-			public const int linTimeSpan = 2130968655;
+			public const int lblTitle = 2130968661;
+			// aapt resource value: 0x7f040050
+			public const int linTimeSpan = 2130968656;
 			// aapt resource value: 0x7f04002c
 			public const int linearJobFragments = 2130968620;
 			// aapt resource value: 0x7f040034
@@ -144,10 +146,10 @@ namespace SyteNo
 			public const int lstJobsLayout = 2130968634;
 			// aapt resource value: 0x7f040044
 			public const int lstProjects = 2130968644;
-			// aapt resource value: 0x7f040062
-			public const int lstTasks = 2130968674;
-			// aapt resource value: 0x7f040056
-			public const int lstViewCategory = 2130968662;
+			// aapt resource value: 0x7f040063
+			public const int lstTasks = 2130968675;
+			// aapt resource value: 0x7f040057
+			public const int lstViewCategory = 2130968663;
 			// aapt resource value: 0x7f04003b
 			public const int pager = 2130968635;
 			// aapt resource value: 0x7f040049
@@ -162,12 +164,12 @@ namespace SyteNo
 			public const int relJobItem = 2130968610;
 			// aapt resource value: 0x7f04003f
 			public const int relProject = 2130968639;
-			// aapt resource value: 0x7f04005c
-			public const int relTask = 2130968668;
-			// aapt resource value: 0x7f040057
-			public const int relvisiew = 2130968663;
-			// aapt resource value: 0x7f040052
-			public const int spnListAnswer = 2130968658;
+			// aapt resource value: 0x7f04005d
+			public const int relTask = 2130968669;
+			// aapt resource value: 0x7f040058
+			public const int relvisiew = 2130968664;
+			// aapt resource value: 0x7f040053
+			public const int spnListAnswer = 2130968659;
 			// aapt resource value: 0x7f040002
 			public const int spnVisitType = 2130968578;
 			// aapt resource value: 0x7f040015
@@ -182,8 +184,8 @@ namespace SyteNo
 			public const int txtCreateVisitHeader = 2130968577;
 			// aapt resource value: 0x7f040041
 			public const int txtCustomerName = 2130968641;
-			// aapt resource value: 0x7f04004e
-			public const int txtDateAnswer = 2130968654;
+			// aapt resource value: 0x7f04004f
+			public const int txtDateAnswer = 2130968655;
 			// aapt resource value: 0x7f040030
 			public const int txtEndDate = 2130968624;
 			// aapt resource value: 0x7f040027
@@ -204,14 +206,14 @@ namespace SyteNo
 			public const int txtStoreCity = 2130968614;
 			// aapt resource value: 0x7f040023
 			public const int txtStoreName = 2130968611;
-			// aapt resource value: 0x7f04005f
-			public const int txtTaskDescription = 2130968671;
-			// aapt resource value: 0x7f04005d
-			public const int txtTaskName = 2130968669;
+			// aapt resource value: 0x7f040060
+			public const int txtTaskDescription = 2130968672;
 			// aapt resource value: 0x7f04005e
-			public const int txtTaskState = 2130968670;
-			// aapt resource value: 0x7f040061
-			public const int txtTasksHeader = 2130968673;
+			public const int txtTaskName = 2130968670;
+			// aapt resource value: 0x7f04005f
+			public const int txtTaskState = 2130968671;
+			// aapt resource value: 0x7f040062
+			public const int txtTasksHeader = 2130968674;
 			// aapt resource value: 0x7f04003c
 			public const int txtUserName = 2130968636;
 			// aapt resource value: 0x7f040019

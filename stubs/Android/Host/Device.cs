@@ -369,14 +369,22 @@ namespace Android.Host
             }
         }
 
+        /// <summary>presses a button of the dialog; waits up to 10 s for a dialog to show it</summary>
         public static void Press(string label)
         {
-            lock (UiLock)
+            var end = DateTime.Now.AddSeconds(10);
+            do
             {
-                var dialog = Dialog ?? throw new DeviceException("kein Dialog");
-                if (!dialog.Press(label))
-                    throw new DeviceException("kein Knopf " + label);
+                lock (UiLock)
+                {
+                    var dialog = Dialog;
+                    if (dialog != null && dialog.Press(label))
+                        return;
+                }
+                Thread.Sleep(50);
             }
+            while (DateTime.Now < end);
+            throw new DeviceException(Dialog == null ? "kein Dialog" : "kein Knopf " + label);
         }
 
         public static void Time(int hour, int minute)

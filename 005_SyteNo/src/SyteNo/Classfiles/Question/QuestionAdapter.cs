@@ -107,7 +107,7 @@ namespace SyteNo.Classfiles.Question
 
                 case QuestionType.Integer:
                 case QuestionType.Decimal:
-                    var edtNumber = view.FindViewById<EditText>(Resource.Id.edtNumberAnswer);
+                    var edtNumber = view.FindViewById<EditText>(question.questionType == QuestionType.Integer ? Resource.Id.edtIntegerAnswer : Resource.Id.edtDecimalAnswer);
                     edtNumber.Visibility = ViewStates.Visible;
                     edtNumber.Text = question.questionType == QuestionType.Integer
                         ? (question.intAnswer.HasValue ? question.intAnswer.Value.ToString() : "")
