@@ -112,7 +112,7 @@ namespace SyteNo.Tests
             var screen = Device.Screen();
             Assert.StartsWith("== TasksActivity", screen);
             Assert.Contains("Zwischenbesuch", screen);
-            Assert.Contains("Unterschrift Marktleiter", screen);
+            Assert.Contains("Fotos Platzierung", screen);
             Assert.DoesNotContain("Alte Umfrage", screen);
 
             Device.Tap("btnFinishVisit");
