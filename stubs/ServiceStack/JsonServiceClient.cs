@@ -18,14 +18,12 @@ namespace ServiceStack.ServiceClient.Web
 {
     public class WebServiceException : Exception
     {
-        public WebServiceException(string message, int statusCode, string responseBody) : base(message)
+        public WebServiceException(string message, int statusCode) : base(message)
         {
             StatusCode = statusCode;
-            ResponseBody = responseBody;
         }
 
         public int StatusCode { get; private set; }
-        public string ResponseBody { get; private set; }
     }
 
     public class JsonServiceClient
@@ -106,7 +104,7 @@ namespace ServiceStack.ServiceClient.Web
             {
                 var body = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
                 if (!response.IsSuccessStatusCode)
-                    throw new WebServiceException(string.IsNullOrEmpty(body) ? response.ReasonPhrase : body, (int)response.StatusCode, body);
+                    throw new WebServiceException(string.IsNullOrEmpty(body) ? response.ReasonPhrase : body, (int)response.StatusCode);
                 if (string.IsNullOrEmpty(body))
                     return default(TResponse);
                 return JsonSerializer.Deserialize<TResponse>(body, JsonOptions.Default);

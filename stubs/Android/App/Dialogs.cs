@@ -22,7 +22,6 @@ namespace Android.App
         public Context Context { get; private set; }
         public string Title { get; private set; }
         public string Message { get; protected set; }
-        public bool IsShowing { get; private set; }
 
         public void SetTitle(string title)
         {
@@ -33,7 +32,6 @@ namespace Android.App
         {
             lock (Device.UiLock)
             {
-                IsShowing = true;
                 Device.ShowDialog(this);
             }
         }
@@ -42,7 +40,6 @@ namespace Android.App
         {
             lock (Device.UiLock)
             {
-                IsShowing = false;
                 Device.DismissDialog(this);
             }
         }
@@ -180,9 +177,6 @@ namespace Android.App
             }
 
             public DateTime Date { get; private set; }
-            public int Year { get { return Date.Year; } }
-            public int MonthOfYear { get { return Date.Month - 1; } }
-            public int DayOfMonth { get { return Date.Day; } }
         }
     }
 

@@ -13,14 +13,14 @@ namespace Android.Net
     {
         public NetworkInfo ActiveNetworkInfo
         {
-            get { return Device.Network == DeviceNetwork.None ? null : new NetworkInfo(Device.Network == DeviceNetwork.Wifi ? ConnectivityType.Wifi : ConnectivityType.Mobile, true); }
+            get { return Device.Network == DeviceNetwork.None ? null : new NetworkInfo(true); }
         }
 
         public NetworkInfo GetNetworkInfo(ConnectivityType networkType)
         {
             bool connected = (networkType == ConnectivityType.Wifi && Device.Network == DeviceNetwork.Wifi)
                 || (networkType == ConnectivityType.Mobile && Device.Network == DeviceNetwork.Mobile);
-            return new NetworkInfo(networkType, connected);
+            return new NetworkInfo(connected);
         }
     }
 
@@ -28,13 +28,10 @@ namespace Android.Net
     {
         readonly bool connected;
 
-        internal NetworkInfo(ConnectivityType type, bool connected)
+        internal NetworkInfo(bool connected)
         {
-            Type = type;
             this.connected = connected;
         }
-
-        public ConnectivityType Type { get; private set; }
 
         public bool IsConnected
         {

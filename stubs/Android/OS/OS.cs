@@ -25,16 +25,8 @@ namespace Android.OS
 
         public class WakeLock
         {
-            public bool IsHeld { get; private set; }
-
             public void Acquire()
             {
-                IsHeld = true;
-            }
-
-            public void Release()
-            {
-                IsHeld = false;
             }
         }
     }

@@ -26,14 +26,12 @@ namespace Android.Views
 
         public Context Context { get; private set; }
         public int Id { get; set; }
-        public object Tag { get; set; }
         public ViewStates Visibility { get; set; }
         public virtual bool Enabled { get; set; } = true;
         public ViewGroup Parent { get; internal set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public Drawable Background { get; private set; }
         public int MeasuredWidth { get; private set; }
-        public int MeasuredHeight { get; private set; }
 
         public bool IsShown
         {
@@ -75,11 +73,6 @@ namespace Android.Views
         public void Measure(int widthMeasureSpec, int heightMeasureSpec)
         {
             MeasuredWidth = Device.DisplayMetrics.WidthPixels;
-            MeasuredHeight = Device.DisplayMetrics.HeightPixels;
-        }
-
-        public void RequestLayout()
-        {
         }
 
         public void Invalidate()

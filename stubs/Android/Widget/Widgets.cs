@@ -21,8 +21,6 @@ namespace Android.Widget
             set
             {
                 text = value ?? "";
-                if (AfterTextChanged != null)
-                    AfterTextChanged(this, EventArgs.Empty);
             }
         }
 
@@ -33,13 +31,8 @@ namespace Android.Widget
         }
 
         public string Hint { get; set; }
-        public Color TextColor { get; private set; }
-
-        public event EventHandler AfterTextChanged;
-
         public void SetTextColor(Color color)
         {
-            TextColor = color;
         }
 
         public void SetWidth(int pixels)
@@ -242,11 +235,6 @@ namespace Android.Widget
             get { return objects.Count; }
         }
 
-        public T GetItem(int position)
-        {
-            return objects[position];
-        }
-
         string IItemText.Text(int position)
         {
             return position >= 0 && position < objects.Count ? Convert.ToString(objects[position]) : "";
@@ -347,18 +335,6 @@ namespace Android.Widget
             return added;
         }
 
-        public bool CollapseGroup(int groupPosition)
-        {
-            bool removed = expanded.Remove(groupPosition);
-            Build();
-            return removed;
-        }
-
-        public bool IsGroupExpanded(int groupPosition)
-        {
-            return expanded.Contains(groupPosition);
-        }
-
         void Build()
         {
             RemoveAllViews();
@@ -392,7 +368,6 @@ namespace Android
         public static class Layout
         {
             public const int SimpleSpinnerItem = 17367048;
-            public const int SimpleSpinnerDropDownItem = 17367049;
         }
     }
 }
