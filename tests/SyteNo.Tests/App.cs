@@ -66,6 +66,7 @@ namespace SyteNo.Tests
         public void Dispose()
         {
             web.StopAsync().Wait();
+            Directory.Delete(Home, true);
         }
     }
 }

@@ -94,6 +94,7 @@ namespace SyteNo.Tests
 
             Send("btn_send_photos_independently", "Sendevorgang");
             Assert.Equal(2, app.Server.files.Keys.Count(k => k.StartsWith("photo/")));
+            Assert.All(app.Server.photoResults.Single().photoList, p => Assert.Equal(800, p.longSidePixels));
             Assert.Empty(Directory.GetFiles(Functions.getFileDir()));
             var local = Reloaded();
             Assert.True(local.finishedDate.HasValue && local.isVisitTaskUploaded);
