@@ -15,10 +15,12 @@ namespace SyteNo.Tests
 
         public void Dispose() { app.Dispose(); }
 
-        /// <summary>a new visit of J1 and its question task</summary>
-        void OpenQuestions()
+        /// <summary>a new visit of J1 and its question task, with the settings given on</summary>
+        void OpenQuestions(params string[] settings)
         {
             app.Start("mueller", "geheim");
+            foreach (var setting in settings)
+                Tools.Preferences.WriteKey(setting, "true");
             Device.Tap("relProject");
             Device.Tap("relJobItem");
             Device.Tap("btnCreateVisitDetails");
@@ -91,14 +93,7 @@ namespace SyteNo.Tests
         [Fact]
         public void StandardValuesFillANewVisitWhenTheSettingIsOn()
         {
-            app.Start("mueller", "geheim");
-            Tools.Preferences.WriteKey("insertStandardValues", "true");
-            Device.Tap("relProject");
-            Device.Tap("relJobItem");
-            Device.Tap("btnCreateVisitDetails");
-            Device.Tap("btnCreateVisit");
-            Device.Tap("relTask");
-            Device.Expand("lstViewCategory", 0);
+            OpenQuestions("insertStandardValues");
             var screen = Device.Screen();
             Assert.Contains("edtIntegerAnswer EditText \"10\"", screen);
             Assert.Contains("edtTextAnswer EditText \"keine\"", screen);
