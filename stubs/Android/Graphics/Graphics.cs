@@ -10,18 +10,6 @@ namespace Android.Graphics
     {
         public Color(int r, int g, int b)
         {
-            R = (byte)r;
-            G = (byte)g;
-            B = (byte)b;
-        }
-
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
-
-        public override string ToString()
-        {
-            return string.Format("#{0:x2}{1:x2}{2:x2}", R, G, B);
         }
     }
 

@@ -30,7 +30,6 @@ namespace Android.Views
         public virtual bool Enabled { get; set; } = true;
         public ViewGroup Parent { get; internal set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
-        public Drawable Background { get; private set; }
         public int MeasuredWidth { get; private set; }
 
         public bool IsShown
@@ -57,17 +56,16 @@ namespace Android.Views
 
         public void SetBackgroundDrawable(Drawable d)
         {
-            Background = d;
         }
 
         public void SetBackgroundColor(Color color)
         {
-            Background = null;
         }
 
+        /// <summary>fails as Android does for an id with no drawable</summary>
         public void SetBackgroundResource(int resid)
         {
-            Background = Context.Resources.GetDrawable(resid);
+            Context.Resources.GetDrawable(resid);
         }
 
         public void Measure(int widthMeasureSpec, int heightMeasureSpec)
