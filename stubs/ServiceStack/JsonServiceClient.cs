@@ -1,5 +1,6 @@
 // Stand-in for ServiceStack v3's JsonServiceClient: routes from [Route], JSON by System.Text.Json,
-// the session cookie kept across calls, WebServiceException on a non-success answer.
+// the session cookie kept across calls, WebServiceException on a non-success answer, WebException when
+// the service is not reached in time (as the web-request based client raises it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -100,7 +101,7 @@ namespace ServiceStack.ServiceClient.Web
         {
             message.Headers.Accept.ParseAdd("application/json");
             using (var cancel = new CancellationTokenSource(Timeout ?? TimeSpan.FromSeconds(100)))
-            using (var response = http.Send(message, cancel.Token))
+            using (var response = Send(message, cancel.Token))
             {
                 var body = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
                 if (!response.IsSuccessStatusCode)
@@ -108,6 +109,22 @@ namespace ServiceStack.ServiceClient.Web
                 if (string.IsNullOrEmpty(body))
                     return default(TResponse);
                 return JsonSerializer.Deserialize<TResponse>(body, JsonOptions.Default);
+            }
+        }
+
+        HttpResponseMessage Send(HttpRequestMessage message, CancellationToken token)
+        {
+            try
+            {
+                return http.Send(message, token);
+            }
+            catch (HttpRequestException ex)
+            {
+                throw new WebException(ex.Message, ex, WebExceptionStatus.ConnectFailure, null);
+            }
+            catch (OperationCanceledException ex)
+            {
+                throw new WebException("Zeitüberschreitung der Anfrage", ex, WebExceptionStatus.Timeout, null);
             }
         }
 
@@ -124,15 +141,8 @@ namespace ServiceStack.ServiceClient.Web
             bool ok = true;
             var filled = Regex.Replace(path, @"\{(\w+)\}", m =>
             {
-                // the variable from the request, else from an object it carries (the result of an Add...Result request)
-                var owner = request;
-                var property = Property(owner, m.Groups[1].Value);
-                if (property == null)
-                {
-                    owner = request.GetType().GetProperties().Select(p => p.GetValue(request)).FirstOrDefault(v => v != null && Property(v, m.Groups[1].Value) != null);
-                    property = owner == null ? null : Property(owner, m.Groups[1].Value);
-                }
-                var value = property == null ? null : property.GetValue(owner);
+                var property = Property(request, m.Groups[1].Value);
+                var value = property == null ? null : property.GetValue(request);
                 if (value == null)
                 {
                     ok = false;

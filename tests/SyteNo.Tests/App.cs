@@ -54,7 +54,7 @@ namespace SyteNo.Tests
             Assert.True(Device.Wait(text, TimeSpan.FromSeconds(60)), "not shown: " + text + "\n" + Device.Screen(false));
         }
 
-        static int FreePort()
+        public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -77,6 +77,15 @@ namespace SyteNo.Tests
         }
 
         [Fact]
+        public void RefreshUpdatesAQuestionWithoutStandardValue()
+        {
+            app.Start("mueller", "geheim");
+            app.Server.questionTasks[0].categories[0].questions[0].questionText = "Ist das Display vollständig aufgebaut?";
+            Refresh();
+            Assert.Equal("Ist das Display vollständig aufgebaut?", Constants.db.Table<DBQuestion>().Where(q => q.questionId == "101").First().questionText);
+        }
+
+        [Fact]
         public void InactiveJobIsArchivedUnlessALocalVisitIsOpen()
         {
             app.Start("mueller", "geheim");
@@ -96,8 +105,15 @@ namespace SyteNo.Tests
             Assert.Equal(0, Constants.db.Table<DBVisit>().Count());
 
             Tools.Preferences.WriteKey("insertFinishedVisits", "true");
+            // a visit still open on the server, and a finished one of a visit type the app does not know
+            app.Server.visits.Add(new AppApi.ServiceModel.Responses.Visit { visitId = "5002", jobId = "J1", userID = "1", visitTypeId = "VT2", sentDate = DateTime.Now });
+            app.Server.visits.Add(new AppApi.ServiceModel.Responses.Visit { visitId = "5003", jobId = "J2", userID = "1", visitTypeId = "VT9", sentDate = DateTime.Now, finishedDate = DateTime.Now });
             Refresh();
             var db = Constants.db;
+            Assert.Equal(0, db.Table<DBVisit>().Where(v => v.visitId == "5002").Count());
+            Assert.False(db.Table<DBJob>().Where(j => j.jobId == "J1").First().isVisitFinal);
+            var job2 = db.Table<DBJob>().Where(j => j.jobId == "J2").First();
+            Assert.True(job2.isVisitFinal && !job2.isCompleted);
             var visit = db.Table<DBVisit>().Where(v => v.visitId == "5001").First();
             Assert.True(visit.isFinal && visit.finishedDate.HasValue);
             Assert.True(db.Table<DBJob>().Where(j => j.jobId == "J5").First().isCompleted);

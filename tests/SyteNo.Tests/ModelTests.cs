@@ -1,6 +1,8 @@
 using System;
 using AppApi.ServiceModel.Requests;
 using AppApi.ServiceModel.Responses;
+using SQLite;
+using SyteNo.Classfiles.SQLite;
 using Xunit;
 
 namespace SyteNo.Tests
@@ -40,6 +42,21 @@ namespace SyteNo.Tests
             Assert.Equal(new DateTime(2026, 12, 24), result.dateAnswer);
             Assert.Equal(new DateTime(1900, 1, 1, 8, 15, 30), result.timeSpanStart);
             Assert.Null(result.timeSpanEnd);
+        }
+
+        [Fact]
+        public void ResultsAreEqualOnlyForTheSameTaskAndVisit()
+        {
+            Assert.Equal(new SignTaskResult { taskId = "T1", visitId = "23" }, new SignTaskResult { taskId = "T1", visitId = "23" });
+            Assert.NotEqual(new SignTaskResult { taskId = "T1", visitId = "23" }, new SignTaskResult { taskId = "T12", visitId = "3" });
+            Assert.NotEqual(new ExpectedTaskResult { taskId = "T1", visitId = "23" }, new ExpectedTaskResult { taskId = "T12", visitId = "3" });
+        }
+
+        [Fact]
+        public void UserTableCanBeCreated()
+        {
+            using (var db = new SQLiteConnection(":memory:"))
+                db.CreateTable<DBUser>();
         }
 
         [Fact]

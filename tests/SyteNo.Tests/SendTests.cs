@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Android.Host;
 using Shared;
 using SyteNo.Classfiles.SQLite;
@@ -58,6 +59,14 @@ namespace SyteNo.Tests
             return screen;
         }
 
+        /// <summary>the screen is not kept on once sending is over</summary>
+        static void NoWakeLockHeld()
+        {
+            for (int i = 0; i < 50 && Device.WakeLocks > 0; i++)
+                Thread.Sleep(100);
+            Assert.Equal(0, Device.WakeLocks);
+        }
+
         DBVisit Reloaded()
         {
             return Constants.db.Table<DBVisit>().Where(v => v.dbVisitId == visit.dbVisitId).First();
@@ -79,6 +88,7 @@ namespace SyteNo.Tests
             Assert.True(sign.sentDate.HasValue && sign.pictureSentDate.HasValue);
             Assert.Null(local.finishedDate);
             Assert.Null(remote.finishedDate);
+            NoWakeLockHeld();
         }
 
         [Fact]
@@ -101,6 +111,22 @@ namespace SyteNo.Tests
             Assert.NotNull(app.Server.visits.Single(v => v.visitId == local.visitId).finishedDate);
 
             Assert.Contains("Momentan müssen keine Besuche gesendet werden.", Send("btn_send_visitData", "Sendevorgang"));
+            NoWakeLockHeld();
+        }
+
+        [Fact]
+        public void AFailedPhotoIsReportedUntilTheReportIsClosed()
+        {
+            FinalVisit();
+            Send("btn_send_visitData", "Sendevorgang");
+            string lost = Constants.db.Table<DBPhotoDescription>().First().photoPath;
+            File.Delete(lost);
+            Assert.Contains("Fehler aufgetreten", Send("btn_send_photos", "Fehlermeldung"));
+            Assert.Null(Reloaded().finishedDate);
+
+            Jpeg(lost);
+            Assert.Contains("Die Besuche oder Fotos wurden erfolgreich gesendet.", Send("btn_send_photos", "Sendevorgang"));
+            Assert.NotNull(Reloaded().finishedDate);
         }
 
         [Fact]
@@ -119,6 +145,7 @@ namespace SyteNo.Tests
             Device.Press("Senden");
             App.Wait("Die Fotos des Fotoordners wurden gesendet.");
             Assert.Equal(2, app.Server.zipPackages.Count);
+            NoWakeLockHeld();
         }
 
         [Fact]

@@ -75,6 +75,10 @@ namespace SyteNo.Tests
             Assert.Equal("Keine Internetverbindung", Upload(visit.dbVisitId, UploadSettings.Options.AnyConnection).Progress.Message);
 
             Device.Network = DeviceNetwork.Wifi;
+            Constants.WebServiceUrl = "http://127.0.0.1:" + App.FreePort();
+            Assert.StartsWith("Keine Verbindung zum Server", Upload(visit.dbVisitId, UploadSettings.Options.AnyConnection).Progress.Message);
+
+            Constants.WebServiceUrl = app.Url;
             Tools.Preferences.WriteKey("password", "falsch");
             uploader = Upload(visit.dbVisitId, UploadSettings.Options.AnyConnection);
             Assert.Equal(OperationState.Canceled, uploader.State);
@@ -122,6 +126,23 @@ namespace SyteNo.Tests
             Assert.False(db.Table<DBVisit>().First().completesJob);
         }
 
+        [Fact]
+        public void CreateAndDeleteLeaveTheCallersTransactionOpen()
+        {
+            app.Start("mueller", "geheim");
+            var db = Constants.db;
+            var visit = Visits.Create(db, "P1", "VT1", "J1", "Frau Berger", "Marktleitung", DateTime.Now);
+            db.BeginTransaction();
+            visit.comment = "offen";
+            db.Update(visit);
+            Assert.Throws<InvalidOperationException>(() => Visits.Create(db, "P1", "VT1", "J2", "Herr Wagner", "", DateTime.Now));
+            Assert.True(db.IsInTransaction);
+            Assert.Throws<InvalidOperationException>(() => Visits.Delete(visit.dbVisitId, db));
+            Assert.True(db.IsInTransaction);
+            db.Commit();
+            Assert.Equal("offen", Reloaded(visit.dbVisitId).comment);
+        }
+
         static string[] Tasks(string dbVisitId)
         {
             return Constants.db.Table<DBVisitTasks>().Where(t => t.dbVisitId == dbVisitId).ToList().Select(t => t.taskId).OrderBy(t => t).ToArray();
@@ -145,12 +166,15 @@ namespace SyteNo.Tests
             Assert.True(test.isFinal);
             Assert.True(db.Table<DBJob>().Where(j => j.jobId == test.jobId).First().isCompleted);
             Answers.AnswerAll(test.dbVisitId);
+            // the signature, should the visit type have one
+            db.Insert(new DBSignTask { dbVisitId = test.dbVisitId.ToString(), taskId = "T3", isSignDenied = true });
 
             Device.Tap("relProject");
             var jobs = (JobsPagerActivity)Device.Current;
             jobs.RunOnUiThread(jobs.CheckVisitUploaded);
             for (int i = 0; i < 600 && Device.Dialog != null; i++)
                 Thread.Sleep(100);
+            Assert.Equal(0, Device.WakeLocks);
             var local = Reloaded(test.dbVisitId);
             Assert.True(local.isVisitTaskUploaded && local.finishedDate.HasValue);
             Assert.NotNull(app.Server.visits.Single(v => v.visitId == local.visitId).finishedDate);

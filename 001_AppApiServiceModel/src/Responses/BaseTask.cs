@@ -16,12 +16,12 @@ namespace AppApi.ServiceModel.Responses
 
         public override bool Equals(object obj)
         {
-            return ((BaseTask)obj).taskId.Equals(this.taskId);
+            return obj is BaseTask && ((BaseTask)obj).taskId == this.taskId;
         }
 
         public override int GetHashCode()
         {
-            return this.taskId.GetHashCode();
+            return (this.taskId ?? string.Empty).GetHashCode();
         }
     }
 }

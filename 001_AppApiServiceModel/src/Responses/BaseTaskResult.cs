@@ -18,7 +18,11 @@ namespace AppApi.ServiceModel.Responses
         }
         public override bool Equals(object obj)
         {
-            return ((BaseTaskResult)obj).taskId.Equals(this.taskId);
+            return obj is BaseTaskResult && ((BaseTaskResult)obj).taskId == this.taskId;
+        }
+        public override int GetHashCode()
+        {
+            return (this.taskId ?? string.Empty).GetHashCode();
         }
         public bool Sent()
         {

@@ -31,7 +31,7 @@ namespace AppApi.ServiceModel.Responses
             if (obj.GetType() != GetType())
                 return false;
 
-            return obj.GetHashCode() == GetHashCode();
+            return ((ExpectedTaskResult)obj).taskId == taskId && ((ExpectedTaskResult)obj).visitId == visitId;
         }
 
         public bool Sent()

@@ -16,12 +16,12 @@ namespace AppApi.ServiceModel.Responses
 
         public override bool Equals(object obj)
         {
-            return ((Project)obj).projectId.Equals(this.projectId);
+            return obj is Project && ((Project)obj).projectId == this.projectId;
         }
 
         public override int GetHashCode()
         {
-            return projectId.GetHashCode();
+            return (projectId ?? string.Empty).GetHashCode();
         }
 
         public Project()

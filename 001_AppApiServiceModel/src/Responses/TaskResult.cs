@@ -30,7 +30,7 @@ namespace AppApi.ServiceModel.Responses
             if (obj.GetType() != this.GetType())
                 return false;
 
-            return obj.GetHashCode() == this.GetHashCode();
+            return ((TaskResult)obj).taskId == this.taskId && ((TaskResult)obj).visitId == this.visitId;
         }
 
         public bool Sent()

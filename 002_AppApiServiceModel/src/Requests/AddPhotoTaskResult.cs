@@ -14,7 +14,10 @@ namespace AppApi.ServiceModel.Requests
         public AddPhotoTaskResult(PhotoTaskResult resultToAdd)
         {
             result = resultToAdd;
+            visitId = resultToAdd.visitId;
         }
+
+        public string visitId { get; set; }
 
         public PhotoTaskResult result { get; set; }
     }

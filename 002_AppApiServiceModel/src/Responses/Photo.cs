@@ -50,7 +50,7 @@ namespace AppApi.ServiceModel.Responses
             if (obj.GetType() != GetType())
                 return false;
 
-            return obj.GetHashCode() == GetHashCode();
+            return ((Photo)obj).photoGuid == photoGuid;
         }
     }
 }

@@ -13,7 +13,10 @@ namespace AppApi.ServiceModel.Requests
         public AddQuestionTaskResult(QuestionTaskResult resultToAdd)
         {
             result = resultToAdd;
+            visitId = resultToAdd.visitId;
         }
+
+        public string visitId { get; set; }
 
         public QuestionTaskResult result { get; set; }
     }

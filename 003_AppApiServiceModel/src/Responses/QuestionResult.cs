@@ -131,7 +131,7 @@ namespace AppApi.ServiceModel.Responses
                 return false;
             if (obj.GetType() != GetType())
                 return false;
-            return obj.GetHashCode() == GetHashCode();
+            return ((QuestionResult)obj).questionId == questionId;
         }
     }
 }

@@ -38,7 +38,10 @@ namespace AppApi.ServiceModel.Requests
         public AddSignTaskResult(SignTaskResult resultToAdd)
         {
             result = resultToAdd;
+            visitId = resultToAdd.visitId;
         }
+
+        public string visitId { get; set; }
 
         public SignTaskResult result { get; set; }
     } 

@@ -82,6 +82,7 @@ namespace Shared
 				throw ex;
 			}
 
+			isRecieved = false;
 			CheckAndFetchAllData(act);
 			return isRecieved;
 		}
@@ -1143,11 +1144,7 @@ namespace Shared
                                         dbQ.standardValue = serverQuestionStandardValue.standardValue;
 
                                     }
-                                    if (dbQuestionStandardValue != null)
-                                    {
-
-                                        conn.Update(dbQ);
-                                    }
+                                    conn.Update(dbQ);
                                     var serverQuestionLeadTimee = QuestionLeadTime.Where(c => c.frageID == q.questionId).FirstOrDefault();
                                     if (serverQuestionLeadTimee != null)
                                     {
@@ -1360,7 +1357,7 @@ namespace Shared
                                 var dbVjob = conn.Query<DBJob>("select * from DBJob where jobId = ?", v.jobId).FirstOrDefault();
                                 if (dbVjob != null)
                                 {
-                                    if (correspondingDBVT.completesJob)
+                                    if (correspondingDBVT != null && correspondingDBVT.completesJob)
                                     {
                                         dbVjob.isCompleted = true;
                                         dbVjob.isVisitFinal = true;
@@ -1374,6 +1371,10 @@ namespace Shared
                                         conn.Update(dbVjob);
                                     }
                                 }
+                                continue;
+                            }
+                            if (!v.Finished())
+                            {
                                 continue;
                             }
                             //---------Visit is Finished on the Server -----------
@@ -1434,7 +1435,7 @@ namespace Shared
                             conn.Insert(finishedVisit);
 
                             var correspondingDBVT2 = dbVisitTypes.Where(vt => vt.visitTypeId == v.visitTypeId).FirstOrDefault();
-                            if (correspondingDBVT2.completesJob)
+                            if (correspondingDBVT2 != null && correspondingDBVT2.completesJob)
                             {
                                 jobFromDB.isCompleted = true;
                                 jobFromDB.isVisitFinal = true;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Http;
 using ServiceStack.ServiceClient.Web;
 using ServiceStack.ServiceHost;
 using SQLite;
@@ -94,13 +93,11 @@ namespace Shared
 					throw new AuthenticationException();
 				throw;
 			}
-			catch (HttpRequestException ex)
+			catch (WebException ex)
 			{
+				if (ex.Status == WebExceptionStatus.Timeout)
+					throw new ConnectionException("Zeitüberschreitung bei der Verbindung zum Server.");
 				throw new ConnectionException(string.Format("Keine Verbindung zum Server: {0}", ex.Message));
-			}
-			catch (OperationCanceledException)
-			{
-				throw new ConnectionException("Zeitüberschreitung bei der Verbindung zum Server.");
 			}
 		}
 	}

@@ -368,8 +368,8 @@ namespace Shared
 					size = Tools.GetImageSize(dbPhoto.photoPath);
 				}
 
-				apiPhoto.longSidePixels = size.Width;
-				apiPhoto.shortSidePixels = size.Height;
+				apiPhoto.longSidePixels = Math.Max(size.Width, size.Height);
+				apiPhoto.shortSidePixels = Math.Min(size.Width, size.Height);
 
 				task.photoList.Add(apiPhoto);
 			}

@@ -275,7 +275,7 @@ namespace Shared
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    testCategoryName = string.Format("{0}{1}", testCategoryName, i.ToString());
+                    testCategoryName = string.Format("{0}{1}", "TestCategory-", i.ToString());
                     var newCat = new DBQuestionCategory() { categoryId = testCategoryName, categoryName = testCategoryName, categoryDescription = string.Format("{0} | Description", testCategoryName), taskId = tttask.taskId };
                     db.Insert(newCat);
 
@@ -288,6 +288,7 @@ namespace Shared
 
                             var newQuest = new DBQuestion();
                             newQuest.categoryId = testCategoryName;
+                            newQuest.taskId = tttask.taskId;
                             var qid = string.Format("{0}-{1} {2}", testCategoryName, Enum.GetName(typeof(QuestionType), qtype), optional ? "*" : "");
                             newQuest.questionId = qid;
                             newQuest.questionText = qid;
@@ -304,8 +305,8 @@ namespace Shared
                             }
                             else if (qtype == QuestionType.Integer)
                             {
-                                int minnr = DateTime.Today.Hour;
-                                int maxnr = minnr + DateTime.Today.Minute;
+                                int minnr = DateTime.Now.Hour;
+                                int maxnr = minnr + DateTime.Now.Minute;
 
                                 newQuest.numberMinValue = minnr;
                                 newQuest.numberMaxValue = maxnr;
@@ -314,8 +315,8 @@ namespace Shared
                             }
                             else if (qtype == QuestionType.Decimal)
                             {
-                                float minnr = (float)DateTime.Today.Hour;
-                                float maxnr = minnr + DateTime.Today.Minute;
+                                float minnr = (float)DateTime.Now.Hour;
+                                float maxnr = minnr + DateTime.Now.Minute;
 
                                 newQuest.numberMinValue = minnr + 0.3;
                                 newQuest.numberMaxValue = maxnr + 0.7;
@@ -355,12 +356,12 @@ namespace Shared
         /// <exception cref="InvalidOperationException">Eine Transaktion wurde nicht ordnungsgemäß geschlossen.</exception>
         public static DBVisit Create(SQLiteConnection db, string projectId, string visitTypeId, string jobId, string ap, string apFunktion, DateTime visitDate)
         {
+            if (db.IsInTransaction)
+            {
+                throw new InvalidOperationException("Es ist bereits eine Transaktion geöffnet.");
+            }
             try
             {
-                if (db.IsInTransaction)
-                {
-                    throw new InvalidOperationException("Es ist bereits eine Transaktion geöffnet.");
-                }
                 //Transaktion starten
                 db.BeginTransaction();
 
@@ -491,12 +492,12 @@ namespace Shared
         /// <exception cref="InvalidOperationException">Eine Transaktion wurde nicht ordnungsgemäß geschlossen.</exception>
         public static void Delete(int dbVisitId, SQLiteConnection db)
         {
+            if (db.IsInTransaction)
+            {
+                throw new InvalidOperationException("Es ist bereits eine Transaktion geöffnet.");
+            }
             try
             {
-                if (db.IsInTransaction)
-                {
-                    throw new InvalidOperationException("Es ist bereits eine Transaktion geöffnet.");
-                }
                 //Transaktion starten
                 db.BeginTransaction();
                 var vis = db.Query<DBVisit>("select * from DBVisit where dbVisitId = ?", dbVisitId).FirstOrDefault();
@@ -613,12 +614,12 @@ namespace Shared
                 //Job holen
                 var j = db.Table<DBJob>().Where(dj => dj.isCompleted == false).FirstOrDefault();
 
-                //Besuchsartenliste holen
-                var availableVisitTypes = db.Table<DBVisitType>().Where(v => v.projectId == j.projectId).ToList();
-                //Besuchtyp zufällig auswählen
-                var vt = availableVisitTypes[r.Next(availableVisitTypes.Count - 1)];
                 if (j != null)
                 {
+                    //Besuchsartenliste holen
+                    var availableVisitTypes = db.Table<DBVisitType>().Where(v => v.projectId == j.projectId).ToList();
+                    //Besuchtyp zufällig auswählen
+                    var vt = availableVisitTypes[r.Next(availableVisitTypes.Count)];
                     var visit = Create(db, j.projectId, vt.visitTypeId, j.jobId, string.Format("ap{0}", i), string.Format("apfunktion{0}", i), DateTime.Today);
                     visit.isFinal = true;
                     db.Update(visit);

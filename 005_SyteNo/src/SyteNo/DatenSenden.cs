@@ -139,7 +139,7 @@ namespace SyteNo
                 else
                 {
 
-                    progDialog.Dismiss();
+                    progDialog?.Dismiss();
 
                     sendVisitDataAlert.SetMessage("Momentan ist keine Internetverbindung vorhanden!" + Environment.NewLine +
                                                   "Ein Senden der Besuchsinformationen ist nicht möglich!");
@@ -186,7 +186,7 @@ namespace SyteNo
                 }
                 else
                 {
-                    progDialog.Dismiss();
+                    progDialog?.Dismiss();
 
                     sendPhotoAlert.SetMessage("Momentan ist keine Internetverbindung vorhanden!" + Environment.NewLine +
                                                   "Ein Senden der Fotos ist nicht möglich!");
@@ -231,7 +231,7 @@ namespace SyteNo
                 }
                 else
                 {
-                    progDialog.Dismiss();
+                    progDialog?.Dismiss();
 
                     sendPhotoAlert.SetMessage("Momentan ist keine Internetverbindung vorhanden!" + Environment.NewLine +
                                                   "Ein Senden der Fotos ist nicht möglich!");
@@ -276,7 +276,7 @@ namespace SyteNo
                 }
                 else
                 {
-                    progDialog.Dismiss();
+                    progDialog?.Dismiss();
 
                     sendPhotoAlert.SetMessage("Momentan ist keine Internetverbindung vorhanden!" + Environment.NewLine +
                                                   "Ein Senden der Fotos ist nicht möglich!");
@@ -526,6 +526,10 @@ namespace SyteNo
                             aDB.Show();
                         });
                     }
+                    finally
+                    {
+                        _wakeLock.Release();
+                    }
                 });
             }
             else
@@ -562,7 +566,7 @@ namespace SyteNo
                     aDB.SetMessage("Bei dem Sendevorgang der Besuche ist ein/sind Fehler aufgetreten!" + Environment.NewLine +
                                    "Wollen Sie den Fehlerbericht öffnen?");
 
-                    aDB.SetNeutralButton("Okay", (a, b) => { });
+                    aDB.SetNeutralButton("Okay", (a, b) => { errorMessage = ""; });
                     aDB.SetPositiveButton("Fehlerbericht öffnen", (b, c) =>
                     {
                         openErrorPage();
@@ -977,8 +981,8 @@ namespace SyteNo
                                                         photo.photoGuid = photoToSend.photoGuid;
                                                         photo.fileExtension = "jpg";
                                                         photo.categoryId = photoToSend.categoryId;
-                                                        photo.longSidePixels = imageSize.Width;
-                                                        photo.shortSidePixels = imageSize.Height;
+                                                        photo.longSidePixels = Math.Max(imageSize.Width, imageSize.Height);
+                                                        photo.shortSidePixels = Math.Min(imageSize.Width, imageSize.Height);
 
                                                         var photoFile = new FileInfo(photoToSend.photoPath);
 
@@ -1014,6 +1018,7 @@ namespace SyteNo
                                                     catch (Exception e)
                                                     {
                                                         sentErrorCount++;
+                                                        errorMessage = errorMessage + "Fehler beim Senden des Fotos (dbVisitId: " + visit.dbVisitId + ", photoGuid: " + photoToSend.photoGuid + "): " + e.Message + Environment.NewLine;
                                                     }
                                                 }
 
@@ -1078,11 +1083,11 @@ namespace SyteNo
                 }
                 else
                 {
-                    if (dataType == "visits" || dataType == "answers" || dataType == "signs")
+                    if (dataType == "visits")
                     {
                         noVisitsMessage = "Momentan müssen keine Besuche gesendet werden.";
                     }
-                    else if (dataType == "photoRegistries" || dataType == "photos")
+                    else if (dataType == "photos")
                     {
                         noPhotosMessage = "Momentan müssen keine Fotos gesendet werden.";
                     }
@@ -1092,6 +1097,7 @@ namespace SyteNo
                 return true;
             });
 
+            _wakeLock.Release();
             return done;
         }
 
@@ -1252,6 +1258,7 @@ namespace SyteNo
                             }
                         }
 
+                        _wakeLock.Release();
                         RunOnUiThread(() =>
                         {
                             sendFinalizeVisitsDialog.Dismiss();

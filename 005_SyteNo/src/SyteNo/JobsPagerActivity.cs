@@ -446,25 +446,31 @@ namespace SyteNo
                 _wakeLock.Acquire();
                 ThreadPool.QueueUserWorkItem(o =>
                  {
-                     foreach (DBVisit lstDbVisit in lstDbVisits)
+                     try
                      {
-                         if (!string.IsNullOrEmpty(lstDbVisit.visitId))
+                         foreach (DBVisit lstDbVisit in lstDbVisits)
                          {
-                             Shared.LanvidorUpdateService.FinilizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
-                         }
-                         else
-                         {
-                             Shared.LanvidorUpdateService.AddNewVisit(lstDbVisit.dbVisitId);
-                             Shared.LanvidorUpdateService.FinilizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
-                         }
+                             if (!string.IsNullOrEmpty(lstDbVisit.visitId))
+                             {
+                                 Shared.LanvidorUpdateService.FinilizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
+                             }
+                             else
+                             {
+                                 Shared.LanvidorUpdateService.AddNewVisit(lstDbVisit.dbVisitId);
+                                 Shared.LanvidorUpdateService.FinilizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
+                             }
 
+                         }
                      }
-
-
-                     RunOnUiThread(() =>
+                     finally
                      {
-                         dialog.Dismiss();
-                     });
+                         _wakeLock.Release();
+
+                         RunOnUiThread(() =>
+                         {
+                             dialog.Dismiss();
+                         });
+                     }
                  });
             }
         }

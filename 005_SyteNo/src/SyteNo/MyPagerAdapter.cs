@@ -51,15 +51,18 @@ namespace SyteNo
     }
 
     /// <summary>
-    /// A page of jobs; a row opens the job's details
+    /// A page of jobs; a row opens the job's details. The page's job ids are its arguments, so that Android can restore it.
     /// </summary>
     public class JobsFragment : Fragment
     {
-        private List<DBJob> jobs;
+        public JobsFragment()
+        {
+        }
 
         public JobsFragment(List<DBJob> jobs)
         {
-            this.jobs = jobs;
+            Arguments = new Bundle();
+            Arguments.PutStringArray("jobIds", jobs.Select(j => j.jobId).ToArray());
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -91,8 +94,9 @@ namespace SyteNo
         private List<JobItem> GetJobItems()
         {
             var items = new List<JobItem>();
-            foreach (DBJob job in jobs)
+            foreach (string jobId in Arguments.GetStringArray("jobIds"))
             {
+                DBJob job = Constants.db.Query<DBJob>("select * from DBJob where jobId = ?", jobId).First();
                 DBStore store = Constants.db.Query<DBStore>("select * from DBStore where storeId = ?", job.storeId).FirstOrDefault() ?? new DBStore();
                 items.Add(new JobItem
                 {

@@ -1,4 +1,4 @@
-// Stand-in for the Android device: the activity stack and its lifecycle, dialogs, toasts, started intents,
+// Stand-in for the Android device: the activity stack and its lifecycle, dialogs, toasts, started intents, wake locks,
 // layouts inflated from the app's layout XML, preferences in a file, connectivity, and the commands
 // that the device console (stubs/Device) and the tests drive the app with.
 using System;
@@ -36,6 +36,7 @@ namespace Android.Host
         static readonly List<Dialog> dialogs = new List<Dialog>();
         static readonly List<string> toasts = new List<string>();
         static readonly List<string> intents = new List<string>();
+        internal static int heldWakeLocks;
 
         public static Assembly App { get; private set; }
         public static DeviceNetwork Network { get; set; }
@@ -67,6 +68,12 @@ namespace Android.Host
             get { lock (UiLock) return intents.ToList(); }
         }
 
+        /// <summary>how many wake locks keep the screen on</summary>
+        public static int WakeLocks
+        {
+            get { return heldWakeLocks; }
+        }
+
         /// <summary>loads the app and starts its MainLauncher activity</summary>
         public static void Launch(Assembly app)
         {
@@ -77,6 +84,7 @@ namespace Android.Host
                 dialogs.Clear();
                 toasts.Clear();
                 intents.Clear();
+                heldWakeLocks = 0;
                 Network = DeviceNetwork.Wifi;
                 // .NET gives SpecialFolder.Personal only when this folder exists
                 Directory.CreateDirectory(Path.Combine(DataDir, "Documents"));
@@ -457,6 +465,8 @@ namespace Android.Host
                     screen.AppendLine("-- Toast: " + toast);
                 foreach (var intent in intents)
                     screen.AppendLine("-- Intent: " + intent);
+                if (heldWakeLocks > 0)
+                    screen.AppendLine("-- Wake Lock gehalten: " + heldWakeLocks);
                 if (consume)
                 {
                     toasts.Clear();

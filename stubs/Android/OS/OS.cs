@@ -1,11 +1,24 @@
-// Stand-in for Mono.Android: Android.OS (bundle, wake locks, external storage) and namespaces used for nothing.
+// Stand-in for Mono.Android: Android.OS (bundle of string arrays, wake locks, external storage) and namespaces used for nothing.
 using System;
+using System.Collections.Generic;
+using System.Threading;
 using Android.Host;
 
 namespace Android.OS
 {
     public class Bundle
     {
+        readonly Dictionary<string, string[]> values = new Dictionary<string, string[]>();
+
+        public void PutStringArray(string key, string[] value)
+        {
+            values[key] = value;
+        }
+
+        public string[] GetStringArray(string key)
+        {
+            return values.TryGetValue(key, out var value) ? value : null;
+        }
     }
 
     [Flags]
@@ -23,10 +36,27 @@ namespace Android.OS
             return new WakeLock();
         }
 
+        /// <summary>counted as Android counts it: held until each Acquire is released; the device shows it held</summary>
         public class WakeLock
         {
+            int count;
+
             public void Acquire()
             {
+                lock (this)
+                    if (count++ == 0)
+                        Interlocked.Increment(ref Device.heldWakeLocks);
+            }
+
+            public void Release()
+            {
+                lock (this)
+                {
+                    if (count == 0)
+                        throw new InvalidOperationException("WakeLock under-locked");
+                    if (--count == 0)
+                        Interlocked.Decrement(ref Device.heldWakeLocks);
+                }
             }
         }
     }

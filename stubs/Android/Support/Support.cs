@@ -10,6 +10,7 @@ namespace Android.Support.V4.App
     public class Fragment
     {
         public FragmentActivity Activity { get; internal set; }
+        public Bundle Arguments { get; set; }
 
         public virtual Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {

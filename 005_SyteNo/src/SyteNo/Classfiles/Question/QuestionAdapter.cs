@@ -157,10 +157,15 @@ namespace SyteNo.Classfiles.Question
                     var answers = new List<string> { "-----" };
                     answers.AddRange(Constants.db.Query<DBListAnswer>("select * from DBListAnswer where questionId = ? order by dbAnswerId", question.questionId).Select(a => a.answerText));
                     spnList.Adapter = new ArrayAdapter<string>(activity, Android.Resource.Layout.SimpleSpinnerItem, answers);
-                    spnList.SetSelection(Math.Max(0, answers.IndexOf(question.listanswer)));
+                    int selected = Math.Max(0, answers.IndexOf(question.listanswer));
+                    spnList.SetSelection(selected);
+                    // Android also reports the shown selection after layout: only a new choice is saved
                     spnList.ItemSelected += (sender, e) =>
                     {
-                        Save(dbQuestionId, q => q.listanswer = answers[e.Position]);
+                        if (e.Position != selected)
+                        {
+                            Save(dbQuestionId, q => q.listanswer = answers[e.Position]);
+                        }
                     };
                     break;
             }

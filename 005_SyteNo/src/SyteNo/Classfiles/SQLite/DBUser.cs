@@ -4,7 +4,7 @@ namespace SyteNo.Classfiles.SQLite
 {
     class DBUser
     {
-        [PrimaryKey, AutoIncrement]
+        [PrimaryKey]
         public string userId { get; set; }
         public string userName { get; set; }
     }
