@@ -1,6 +1,6 @@
 // Stand-in for ServiceStack v3's JsonServiceClient: routes from [Route], JSON by System.Text.Json,
 // the session cookie kept across calls, WebServiceException on a non-success answer, WebException when
-// the service is not reached in time (as the web-request based client raises it).
+// the service cannot be reached or does not answer in time (as the web-request based client raises it).
 using System;
 using System.Collections.Generic;
 using System.IO;
