@@ -8,7 +8,7 @@ namespace AppApi.ServiceModel.Requests
     {
         public AddZipPhotos()
         {
-             }
+        }
     }
 
     [Route("/visits/{visitId}/finish", "POST")]

@@ -104,8 +104,8 @@ namespace AppApi.ServiceModel.Requests
     {
         public GetAllVisits()
         {
-            visitStateFilter=VisitStateFilter.All;
-         }
+            visitStateFilter = VisitStateFilter.All;
+        }
         public VisitStateFilter visitStateFilter { get; set; }
     }
 

@@ -1,5 +1,4 @@
 using System;
-using AppApi.ServiceModel.Requests;
 
 namespace AppApi.ServiceModel.Responses
 {
@@ -10,7 +9,6 @@ namespace AppApi.ServiceModel.Responses
         public DateTime? sentDate { get; set; }
 
         public ExpectedTaskResult()
-            : base()
         {
             sentDate = null;
         }

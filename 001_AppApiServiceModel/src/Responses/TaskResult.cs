@@ -9,7 +9,6 @@ namespace AppApi.ServiceModel.Responses
         public DateTime? sentDate { get; set; }
 
         public TaskResult()
-            : base()
         {
             sentDate = null;
         }
