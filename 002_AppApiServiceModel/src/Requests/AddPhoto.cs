@@ -5,7 +5,7 @@ using System;
 
 namespace AppApi.ServiceModel.Requests
 {
-    [RouteAttribute("/visits/{visitId}/taskresults/photo/{taskId}/{photoGuid}/", "POST")]
+    [Route("/visits/{visitId}/taskresults/photo/{taskId}/{photoGuid}/", "POST")]
     public class AddPhoto : IReturn<Photo>
     {
         public AddPhoto()

@@ -4,7 +4,7 @@ using ServiceStack.ServiceHost;
 
 namespace AppApi.ServiceModel.Requests
 {
-    [RouteAttribute("/visits/{visitId}/taskresults/photo/", "POST")]
+    [Route("/visits/{visitId}/taskresults/photo/", "POST")]
     public class AddPhotoTaskResult : IReturn<PhotoTaskResult>
     {
         public AddPhotoTaskResult()

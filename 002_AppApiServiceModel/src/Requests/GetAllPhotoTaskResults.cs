@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace AppApi.ServiceModel.Requests
 {
-    [RouteAttribute("/taskresults/photo/", "GET")]
+    [Route("/taskresults/photo/", "GET")]
     public class GetAllPhotoTaskResults : IReturn<IList<PhotoTaskResult>>
     {
         public GetAllPhotoTaskResults()

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace AppApi.ServiceModel.Requests
 {
-    [RouteAttribute("/tasks/photo/", "GET")]
+    [Route("/tasks/photo/", "GET")]
     public class GetAllPhotoTasks : IReturn<IList<PhotoTask>>
     {
         public GetAllPhotoTasks()

@@ -4,7 +4,7 @@ using ServiceStack.ServiceHost;
 
 namespace AppApi.ServiceModel.Requests
 {
-    [RouteAttribute("/tasks/photo/{taskId}", "GET")]
+    [Route("/tasks/photo/{taskId}", "GET")]
     public class GetPhotoTask : IReturn<PhotoTask>
     {
         public string taskId { get; set; }

@@ -4,7 +4,7 @@ using ServiceStack.ServiceHost;
 
 namespace AppApi.ServiceModel.Requests
 {
-    [RouteAttribute("/visits/{visitId}/taskresults/photo/{taskId}/", "GET")]
+    [Route("/visits/{visitId}/taskresults/photo/{taskId}/", "GET")]
     public class GetPhotoTaskResult : IReturn<PhotoTaskResult>
     {
         public GetPhotoTaskResult()

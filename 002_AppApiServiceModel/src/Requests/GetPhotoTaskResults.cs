@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace AppApi.ServiceModel.Requests
 {
-    [RouteAttribute("/visits/{visitId}/taskresults/photo/", "GET")]
+    [Route("/visits/{visitId}/taskresults/photo/", "GET")]
     public class GetPhotoTaskResults : IReturn<IList<PhotoTaskResult>>
     {
         public GetPhotoTaskResults()

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace AppApi.ServiceModel.Requests
 {
-    [RouteAttribute("/projects/{projectId}/tasks/photo/", "GET")]
+    [Route("/projects/{projectId}/tasks/photo/", "GET")]
     public class GetProjectPhotoTasks : IReturn<IList<PhotoTask>>
     {
         public string projectId { get; set; }

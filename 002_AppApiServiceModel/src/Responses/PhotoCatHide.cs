@@ -1,11 +1,11 @@
 using ServiceStack;
 
-/// <summary>
-/// The class contains a mapping between a photo task and the photo categories that should not be visualized
-/// for that task on the device.
-/// </summary>
 namespace AppApi.ServiceModel.Responses
 {
+	/// <summary>
+	/// The class contains a mapping between a photo task and the photo categories that should not be visualized
+	/// for that task on the device.
+	/// </summary>
 	public class PhotoCatHide 
 	{
         public string taskID { get; set; }
