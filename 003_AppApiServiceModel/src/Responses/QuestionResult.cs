@@ -67,7 +67,7 @@ namespace AppApi.ServiceModel.Responses
                         value.Value.Month,
                         value.Value.Day,
                         0, 0, 0) :
-                            (DateTime?) null;
+                            null;
             }
         }
 
@@ -86,7 +86,7 @@ namespace AppApi.ServiceModel.Responses
                     new DateTime(1900, 1, 1,
                         value.Value.Hour,
                         value.Value.Minute,
-                        value.Value.Second) : (DateTime?)null;
+                        value.Value.Second) : null;
             }
         }
 
@@ -105,7 +105,7 @@ namespace AppApi.ServiceModel.Responses
                     new DateTime(1900, 1, 1,
                         value.Value.Hour,
                         value.Value.Minute,
-                        value.Value.Second) : (DateTime?)null;
+                        value.Value.Second) : null;
             }
         }
 
