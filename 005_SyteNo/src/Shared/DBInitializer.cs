@@ -17,7 +17,7 @@ namespace Shared
 {
 	public class DBInitializer
 	{
-		public static bool isRecieved = false;
+		public static bool isReceived = false;
 		public static bool isUpdated = false;
         private static JsonServiceClient client;
         private static TimeSpan TIMEOUT = new TimeSpan(0,5, 0);
@@ -82,9 +82,9 @@ namespace Shared
 				throw ex;
 			}
 
-			isRecieved = false;
+			isReceived = false;
 			CheckAndFetchAllData(act);
-			return isRecieved;
+			return isReceived;
 		}
 
         private static string EscapeSql(string value)
@@ -155,7 +155,7 @@ namespace Shared
 
                 var conn = Constants.db;
                 IList<AppApi.ServiceModel.Responses.Store> stoRes;
-                int AnzahlJob;
+                int storeNummer;
                 IList<AppApi.ServiceModel.Responses.PhotoTask> phoTaskRes;
                 IList<AppApi.ServiceModel.Responses.QuestionTask> questionTaskRes;
                 int jobNummer;
@@ -203,7 +203,7 @@ namespace Shared
                         {
                             foreach (var dProj in downloadedProject)
                             {
-                                isRecieved = true;
+                                isReceived = true;
 
                                 dProj.projectId = proj.projectId;
                                 dProj.customerName = proj.customerName;
@@ -218,7 +218,7 @@ namespace Shared
                         }
                         else
                         {
-                            isRecieved = true;
+                            isReceived = true;
                             DBProject newProj = new DBProject();
 
                             newProj.projectId = proj.projectId;
@@ -407,24 +407,24 @@ namespace Shared
                             }
 
                             //-----DbVisitTypeTask---
-                            var visitTypeTakList = conn.Query<DBVisitTypeTask>("select * from DBVisitTypeTask where visitTypeId = ?", visitType.visitTypeId);
-                            foreach (var dbVisitTypeTask in visitTypeTakList)
+                            var visitTypeTaskList = conn.Query<DBVisitTypeTask>("select * from DBVisitTypeTask where visitTypeId = ?", visitType.visitTypeId);
+                            foreach (var dbVisitTypeTask in visitTypeTaskList)
                             {
                                 conn.Delete(dbVisitTypeTask);
                             }
 
-                            foreach (var visitTypeTak in visitType.relevantTasks)
+                            foreach (var visitTypeTask in visitType.relevantTasks)
                             {
-                                if (!allTaskIDs.Contains(visitTypeTak.taskId))
+                                if (!allTaskIDs.Contains(visitTypeTask.taskId))
                                 {
-                                    allTaskIDs.Add(visitTypeTak.taskId);
+                                    allTaskIDs.Add(visitTypeTask.taskId);
                                 }
 
-                                var visitTypeTaskFromDB = conn.Query<DBVisitTypeTask>("select * from DBVisitTypeTask where visitTypeId = ? and taskId=?", visitType.visitTypeId, visitTypeTak.taskId);
+                                var visitTypeTaskFromDB = conn.Query<DBVisitTypeTask>("select * from DBVisitTypeTask where visitTypeId = ? and taskId=?", visitType.visitTypeId, visitTypeTask.taskId);
                                 if (visitTypeTaskFromDB.Count > 0)
                                 {
 
-                                    visitTypeTaskFromDB[0].taskId = visitTypeTak.taskId;
+                                    visitTypeTaskFromDB[0].taskId = visitTypeTask.taskId;
                                     visitTypeTaskFromDB[0].visitTypeId = visitType.visitTypeId;
                                     visitTypeTaskFromDB[0].projectId = proj.projectId;
                                     conn.Update(visitTypeTaskFromDB[0]);
@@ -432,12 +432,12 @@ namespace Shared
                                 }
                                 else
                                 {
-                                    var newvisitTypeTaks = new DBVisitTypeTask();
-                                    newvisitTypeTaks.taskId = visitTypeTak.taskId;
-                                    newvisitTypeTaks.visitTypeId = visitType.visitTypeId;
-                                    newvisitTypeTaks.projectId = proj.projectId;
+                                    var newVisitTypeTask = new DBVisitTypeTask();
+                                    newVisitTypeTask.taskId = visitTypeTask.taskId;
+                                    newVisitTypeTask.visitTypeId = visitType.visitTypeId;
+                                    newVisitTypeTask.projectId = proj.projectId;
 
-                                    conn.Insert(newvisitTypeTaks);
+                                    conn.Insert(newVisitTypeTask);
 
                                 }
                             }
@@ -637,10 +637,10 @@ namespace Shared
 
                                             }
 
-                                            var wifCheckFinishedVisit = conn.Query<DBWifiCheck>("SELECT * FROM DBWifiCheck WHERE dbVisitId = ?", visitFinished.dbVisitId).ToList();
-                                            if (wifCheckFinishedVisit != null)
+                                            var wifiCheckFinishedVisit = conn.Query<DBWifiCheck>("SELECT * FROM DBWifiCheck WHERE dbVisitId = ?", visitFinished.dbVisitId).ToList();
+                                            if (wifiCheckFinishedVisit != null)
                                             {
-                                                foreach (var wif in wifCheckFinishedVisit)
+                                                foreach (var wif in wifiCheckFinishedVisit)
                                                 {
                                                     conn.Delete(wif);
                                                 }
@@ -662,10 +662,10 @@ namespace Shared
                                         }
 
                                     }
-                                    var archieveJob = conn.Query<DBJob>("SELECT * FROM DBJob WHERE jobId = ?", job.jobId).FirstOrDefault();
-                                    if (archieveJob != null)
+                                    var jobToArchive = conn.Query<DBJob>("SELECT * FROM DBJob WHERE jobId = ?", job.jobId).FirstOrDefault();
+                                    if (jobToArchive != null)
                                     {
-                                        conn.Delete(archieveJob);
+                                        conn.Delete(jobToArchive);
                                     }
 
 
@@ -751,12 +751,12 @@ namespace Shared
                                         }
                                         else
                                         {
-                                            var newJobTaks = new DBJobTasks();
-                                            newJobTaks.taskId = task.taskId;
-                                            newJobTaks.jobId = job.jobId;
-                                            newJobTaks.projectId = job.projectId;
+                                            var newJobTask = new DBJobTasks();
+                                            newJobTask.taskId = task.taskId;
+                                            newJobTask.jobId = job.jobId;
+                                            newJobTask.projectId = job.projectId;
 
-                                            conn.Insert(newJobTaks);
+                                            conn.Insert(newJobTask);
 
                                         }
 
@@ -813,7 +813,7 @@ namespace Shared
                     projectActivity.changeDialogText("Outlets werden geladen...");
                 }
                 stoRes = client.Get(new GetAllStoresJobsActive());
-                AnzahlJob = 0;
+                storeNummer = 0;
                 try
                 {
                     conn.BeginTransaction();
@@ -821,11 +821,11 @@ namespace Shared
                     {
                         if (loginActivity != null)
                         {
-                            loginActivity.changeDialogText("Bearbeitung Outlet " + ++AnzahlJob + " von " + stoRes.Count);
+                            loginActivity.changeDialogText("Bearbeitung Outlet " + ++storeNummer + " von " + stoRes.Count);
                         }
                         else if (projectActivity != null)
                         {
-                            projectActivity.changeDialogText("Bearbeitung Outlet " + ++AnzahlJob + " von " + stoRes.Count);
+                            projectActivity.changeDialogText("Bearbeitung Outlet " + ++storeNummer + " von " + stoRes.Count);
                         }
                         if (!allStoreIDs.Contains(sto.storeId))
                         {
@@ -1038,9 +1038,9 @@ namespace Shared
 
                     foreach (var questionTask in questionTaskRes)
                     {
-                        var QuestionVisible = client.Get(new GetAllQuestionsVisible{taskID = questionTask.taskId });
-                        var QuestionStandardValue = client.Get(new GetAllQuestionsStandardValues{taskID = questionTask.taskId });
-                        var QuestionLeadTime = client.Get(new GetLeadTimesForQuestions{taskID = questionTask.taskId });
+                        var questionsVisible = client.Get(new GetAllQuestionsVisible{taskID = questionTask.taskId });
+                        var questionStandardValues = client.Get(new GetAllQuestionsStandardValues{taskID = questionTask.taskId });
+                        var questionLeadTimes = client.Get(new GetLeadTimesForQuestions{taskID = questionTask.taskId });
                         if (!allTaskIDs.Contains(questionTask.taskId))
                         {
                             allTaskIDs.Add(questionTask.taskId);
@@ -1094,7 +1094,7 @@ namespace Shared
                                     System.Enum.TryParse(q.questionType.ToString(), true, out qt);
                                     dbQ.questionType = qt;
                                     var dbQuestionVisible = conn.Query<DBQuestionVisible>("SELECT * FROM DBQuestionVisible WHERE questionId = ?", dbQ.questionId).FirstOrDefault();
-                                    var serverQuestionVisible = QuestionVisible.Where(c => c.questionId == dbQ.questionId).FirstOrDefault();
+                                    var serverQuestionVisible = questionsVisible.Where(c => c.questionId == dbQ.questionId).FirstOrDefault();
                                     if (serverQuestionVisible != null)
                                     {
                                         if (dbQuestionVisible != null)
@@ -1123,7 +1123,7 @@ namespace Shared
                                     }
 
                                     var dbQuestionStandardValue = conn.Query<DBQuestionStandardValue>("SELECT * FROM DBQuestionStandardValue WHERE questionId = ?", dbQ.questionId).FirstOrDefault();
-                                    var serverQuestionStandardValue = QuestionStandardValue.Where(c => c.questionId == dbQ.questionId).FirstOrDefault();
+                                    var serverQuestionStandardValue = questionStandardValues.Where(c => c.questionId == dbQ.questionId).FirstOrDefault();
                                     if (serverQuestionStandardValue != null)
                                     {
                                         if (dbQuestionStandardValue != null)
@@ -1145,14 +1145,14 @@ namespace Shared
 
                                     }
                                     conn.Update(dbQ);
-                                    var serverQuestionLeadTimee = QuestionLeadTime.Where(c => c.frageID == q.questionId).FirstOrDefault();
-                                    if (serverQuestionLeadTimee != null)
+                                    var serverQuestionLeadTime = questionLeadTimes.Where(c => c.frageID == q.questionId).FirstOrDefault();
+                                    if (serverQuestionLeadTime != null)
                                     {
                                         var dbQuestionLTime = conn.Query<DBQuestion>("SELECT * FROM DBQuestion WHERE questionId = ?", q.questionId).FirstOrDefault();
                                         if (dbQuestionLTime != null)
                                         {
-                                            dbQuestionLTime.vorlauftage = serverQuestionLeadTimee.leaderTimeDays;
-                                            dbQuestionLTime.relationsdatum = serverQuestionLeadTimee.relDate;
+                                            dbQuestionLTime.vorlauftage = serverQuestionLeadTime.leaderTimeDays;
+                                            dbQuestionLTime.relationsdatum = serverQuestionLeadTime.relDate;
                                             conn.Update(dbQuestionLTime);
                                         }
                                     }
@@ -1175,7 +1175,7 @@ namespace Shared
                                     newQuestion.questionText = q.questionText;
 
                                     var dbQuestionVisible = conn.Query<DBQuestionVisible>("SELECT * FROM DBQuestionVisible WHERE questionId = ?", q.questionId).FirstOrDefault();
-                                    var serverQuestionVisible = QuestionVisible.Where(c => c.questionId == q.questionId).FirstOrDefault();
+                                    var serverQuestionVisible = questionsVisible.Where(c => c.questionId == q.questionId).FirstOrDefault();
                                     if (serverQuestionVisible != null)
                                     {
                                         if (dbQuestionVisible != null)
@@ -1204,7 +1204,7 @@ namespace Shared
                                     }
 
                                     var dbQuestionStandardValue = conn.Query<DBQuestionStandardValue>("SELECT * FROM DBQuestionStandardValue WHERE questionId = ?", q.questionId).FirstOrDefault();
-                                    var serverQuestionStandardValue = QuestionStandardValue.Where(c => c.questionId == q.questionId).FirstOrDefault();
+                                    var serverQuestionStandardValue = questionStandardValues.Where(c => c.questionId == q.questionId).FirstOrDefault();
                                     if (serverQuestionStandardValue != null)
                                     {
                                         if (dbQuestionStandardValue != null)
@@ -1224,11 +1224,11 @@ namespace Shared
                                         }
                                         newQuestion.standardValue = serverQuestionStandardValue.standardValue;
                                     }
-                                    var serverQuestionLeadTimee = QuestionLeadTime.Where(c => c.frageID == q.questionId).FirstOrDefault();
-                                    if (serverQuestionLeadTimee != null)
+                                    var serverQuestionLeadTime = questionLeadTimes.Where(c => c.frageID == q.questionId).FirstOrDefault();
+                                    if (serverQuestionLeadTime != null)
                                     {
-                                        newQuestion.vorlauftage = serverQuestionLeadTimee.leaderTimeDays;
-                                        newQuestion.relationsdatum = serverQuestionLeadTimee.relDate;
+                                        newQuestion.vorlauftage = serverQuestionLeadTime.leaderTimeDays;
+                                        newQuestion.relationsdatum = serverQuestionLeadTime.relDate;
 
                                     }
                                     conn.Insert(newQuestion);

@@ -103,7 +103,7 @@ namespace Shared
 		/// <summary>
 		/// sends what is left of the visit and finishes it, then marks it uploaded
 		/// </summary>
-		public static void FinilizeVisit(string dbVisitId, string jobId)
+		public static void FinalizeVisit(string dbVisitId, string jobId)
 		{
 			var client = new JsonServiceClient(Constants.WebServiceUrl);
 			Request(client, int.Parse(dbVisitId)).Execute();

@@ -53,15 +53,15 @@ namespace Shared {
             if ((activeConnection == null) || (!activeConnection.IsConnected))
                 return ConnectionType.None;
 
-            NetworkInfo mobileInfo = connectivityManager.GetNetworkInfo(ConnectivityType.Wifi);
-            if (mobileInfo.GetState() == NetworkInfo.State.Connected)
+            NetworkInfo wifiInfo = connectivityManager.GetNetworkInfo(ConnectivityType.Wifi);
+            if (wifiInfo.GetState() == NetworkInfo.State.Connected)
                 return ConnectionType.WiFi;
             else
                 return ConnectionType.Mobile;
         }
 
         public static class Preferences {
-            public static bool HasHey(String key) {
+            public static bool HasKey(String key) {
                 using (var prefs = PreferenceManager.GetDefaultSharedPreferences(Application.Context)) {
                     return prefs.Contains (key);
                 }

@@ -256,7 +256,7 @@ namespace Shared
                 var newTask = new DBBaseTask { taskId = "TestQuestions", taskDescription = "TestQuestions", taskName = "TestQuestions", taskType = "question" };
                 db.Insert(newTask);
             }
-            var tttask = db.Table<DBBaseTask>().Where(x => x.taskId == "TestQuestions").First();
+            var testTask = db.Table<DBBaseTask>().Where(x => x.taskId == "TestQuestions").First();
 
             if ((db.Table<DBJobTasks>().Where(jt => jt.jobId == visit.jobId && jt.taskId == "TestQuestions").Count()) == 0)
             {
@@ -276,7 +276,7 @@ namespace Shared
                 for (int i = 0; i < 5; i++)
                 {
                     testCategoryName = string.Format("{0}{1}", "TestCategory-", i.ToString());
-                    var newCat = new DBQuestionCategory() { categoryId = testCategoryName, categoryName = testCategoryName, categoryDescription = string.Format("{0} | Description", testCategoryName), taskId = tttask.taskId };
+                    var newCat = new DBQuestionCategory() { categoryId = testCategoryName, categoryName = testCategoryName, categoryDescription = string.Format("{0} | Description", testCategoryName), taskId = testTask.taskId };
                     db.Insert(newCat);
 
                     bool optional = false;
@@ -288,7 +288,7 @@ namespace Shared
 
                             var newQuest = new DBQuestion();
                             newQuest.categoryId = testCategoryName;
-                            newQuest.taskId = tttask.taskId;
+                            newQuest.taskId = testTask.taskId;
                             var qid = string.Format("{0}-{1} {2}", testCategoryName, Enum.GetName(typeof(QuestionType), qtype), optional ? "*" : "");
                             newQuest.questionId = qid;
                             newQuest.questionText = qid;
@@ -327,7 +327,7 @@ namespace Shared
                                 for (int k = 0; k <= 4; k++)
                                 {
                                     var newAns = new DBListAnswer();
-                                    newAns.taskId = tttask.taskId;
+                                    newAns.taskId = testTask.taskId;
                                     newAns.questionId = qid;
                                     newAns.answerId = string.Format("{0} - answer{1}", qid, k);
                                     newAns.answerText = newAns.answerId;

@@ -452,12 +452,12 @@ namespace SyteNo
                          {
                              if (!string.IsNullOrEmpty(lstDbVisit.visitId))
                              {
-                                 Shared.LanvidorUpdateService.FinilizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
+                                 Shared.LanvidorUpdateService.FinalizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
                              }
                              else
                              {
                                  Shared.LanvidorUpdateService.AddNewVisit(lstDbVisit.dbVisitId);
-                                 Shared.LanvidorUpdateService.FinilizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
+                                 Shared.LanvidorUpdateService.FinalizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
                              }
 
                          }
