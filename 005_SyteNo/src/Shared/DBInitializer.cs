@@ -171,7 +171,7 @@ namespace Shared
                 {
                     conn.BeginTransaction();
                     //delete the projects of the current user before inserting the downloaded projects
-                    var deleteProjects = conn.Query<DBProject>("delete from DBProject where username = ?", userid);
+                    conn.Query<DBProject>("delete from DBProject where username = ?", userid);
 
                     foreach (var proj in projRes)
                     {
@@ -211,7 +211,7 @@ namespace Shared
                                 dProj.startDate = proj.startDate;
                                 dProj.endDate = proj.endDate;
                                 dProj.username = userid; //aktuell angemeldeter User
-                                dProj.isLandeviaProjekt = (isProjectLandevia == true ? true : false);
+                                dProj.isLandeviaProjekt = isProjectLandevia;
 
                                 conn.Update(dProj);
                             }
@@ -227,7 +227,7 @@ namespace Shared
                             newProj.endDate = proj.endDate;
                             newProj.customerName = proj.customerName;
                             newProj.username = userid; //aktuell angemeldeter User
-                            newProj.isLandeviaProjekt = (isProjectLandevia == true ? true : false);
+                            newProj.isLandeviaProjekt = isProjectLandevia;
 
                             conn.Insert(newProj);
                         }
@@ -267,7 +267,7 @@ namespace Shared
                             {
                                 var newTask = new DBBaseTask();
                                 newTask.taskId = baseTask.taskId;
-                                newTask.taskName = baseTask.taskName; ;
+                                newTask.taskName = baseTask.taskName;
                                 newTask.taskType = baseTask.taskType;
                                 newTask.taskDescription = baseTask.taskDescription;
                                 newTask.projectId = proj.projectId;
@@ -1624,7 +1624,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var DbvisitTypes = conn.Execute("delete from DBVisitType where visitTypeId NOT IN (" + inString + ")", allVisitTypeIDs.ToArray());
+                    conn.Execute("delete from DBVisitType where visitTypeId NOT IN (" + inString + ")", allVisitTypeIDs.ToArray());
                     inString.Clear();
 
                     foreach (var answerId in allAnswersIDs)
@@ -1641,7 +1641,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var DBanswers = conn.Query<DBListAnswer>("delete from DBListAnswer where answerId NOT IN (" + inString + ")");
+                    conn.Query<DBListAnswer>("delete from DBListAnswer where answerId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     foreach (var questionId in allQuestionIDs)
@@ -1658,7 +1658,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var DBquestions = conn.Query<DBQuestion>("delete from DBQuestion where questionId NOT IN (" + inString + ")");
+                    conn.Query<DBQuestion>("delete from DBQuestion where questionId NOT IN (" + inString + ")");
                     inString.Clear();
 
 
@@ -1677,13 +1677,13 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var dbVisits = conn.Query<DBVisit>("delete from DBVisit where visitId NOT IN (" + inString + ") and isVisitTaskUploaded=1");
+                    conn.Query<DBVisit>("delete from DBVisit where visitId NOT IN (" + inString + ") and isVisitTaskUploaded=1");
                     inString.Clear();
 
-                    var dbVisitse = conn.Query<DBVisit>("select * from DBVisit");
-                    if (dbVisitse.Count > 0)
+                    var dbVisits = conn.Query<DBVisit>("select * from DBVisit");
+                    if (dbVisits.Count > 0)
                     {
-                        foreach (var v in dbVisitse)
+                        foreach (var v in dbVisits)
                         {
                             var newestVisit = conn.Query<DBVisit>("select * from DBVisit where jobId = ?", v.jobId).OrderByDescending(p => p.createdDate).FirstOrDefault();
                             if (newestVisit.isFinal)
@@ -1733,7 +1733,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var dbreasons = conn.Query<DBNoPhotoReason>("delete from DBNoPhotoReason where reasonId NOT IN (" + inString + ")");
+                    conn.Query<DBNoPhotoReason>("delete from DBNoPhotoReason where reasonId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     foreach (var photoCatId in allPhotoCatIDs)
@@ -1749,7 +1749,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var dbPhotoCategories = conn.Query<DBPhotoCategory>("delete from DBPhotoCategory where categoryId NOT IN (" + inString + ")");
+                    conn.Query<DBPhotoCategory>("delete from DBPhotoCategory where categoryId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     foreach (var questionCategoryID in allQuestionCategoryIDs)
@@ -1765,7 +1765,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var dbQuestionCategories = conn.Query<DBQuestionCategory>("delete from DBQuestionCategory where categoryId NOT IN (" + inString + ")");
+                    conn.Query<DBQuestionCategory>("delete from DBQuestionCategory where categoryId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     foreach (var storeId in allStoreIDs)
@@ -1781,7 +1781,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var dbStores = conn.Query<DBStore>("delete from DBStore where storeId NOT IN (" + inString + ")");
+                    conn.Query<DBStore>("delete from DBStore where storeId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     foreach (var taskId in allTaskIDs)
@@ -1797,7 +1797,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var DBBaseTasks = conn.Query<DBBaseTask>("delete from DBBaseTask where taskId NOT IN (" + inString + ")");
+                    conn.Query<DBBaseTask>("delete from DBBaseTask where taskId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     foreach (var jobId in allJobIDs)
@@ -1813,7 +1813,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var dbJobs = conn.Query<DBJob>("delete from DBJob where jobId NOT IN (" + inString + ")");
+                    conn.Query<DBJob>("delete from DBJob where jobId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     foreach (var jobTaskId in allJobTaskIDs)
@@ -1829,7 +1829,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var DBJobTasks = conn.Query<DBJobTasks>("delete from DBJobTasks where taskId NOT IN (" + inString + ")");
+                    conn.Query<DBJobTasks>("delete from DBJobTasks where taskId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     foreach (var projId in allProjectIDs)
@@ -1846,7 +1846,7 @@ namespace Shared
                         inString.Remove(inString.Length - 1, 1);
                     }
 
-                    var DBProjects = conn.Query<DBProject>("delete from DBProject where projectId NOT IN (" + inString + ")");
+                    conn.Query<DBProject>("delete from DBProject where projectId NOT IN (" + inString + ")");
                     inString.Clear();
 
                     conn.Commit();

@@ -13,7 +13,7 @@ namespace Shared {
         public float PercentDone {
             get {
                 if (totalRequests != 0)
-                    return (float)(doneRequests + failedRequests + skippedRequests) / (float)totalRequests;
+                    return (float)(doneRequests + failedRequests + skippedRequests) / totalRequests;
                 return 0f;
             }
         }

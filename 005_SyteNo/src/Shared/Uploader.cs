@@ -284,7 +284,7 @@ namespace Shared {
 									} else {
 										requests [r] = RequestStatus.Failed;
 										Progress.failedRequests += 1;
-										ReportProgress (string.Format ("Überprüfung fehlgeschlagen, gebe auf", i, Progress.totalRequests));
+										ReportProgress ("Überprüfung fehlgeschlagen, gebe auf");
 									}
 								}
 

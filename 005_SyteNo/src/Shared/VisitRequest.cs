@@ -307,7 +307,7 @@ namespace Shared
 						question.textAnswer = questionTask.listanswer;
 						break;
 					default:
-						throw new ArgumentOutOfRangeException(String.Format("QuestionType {0} ist unbekannt", questionTask.questionType.ToString()));
+						throw new ArgumentOutOfRangeException(String.Format("QuestionType {0} ist unbekannt", questionTask.questionType));
 				}
 
 				task.questionList.Add(question);

@@ -59,7 +59,7 @@ namespace Shared
         /// </summary>
         private static void RemoveTasksFromVisit(SQLiteConnection db, List<DBBaseTask> tasksToRemove, int dbVisitId)
         {
-            if ((db).IsInTransaction == false)
+            if (db.IsInTransaction == false)
             {
                 throw new InvalidOperationException("Invalid Call: Die Datenbank muss sich in einer Transaktion befinden.");
             }
@@ -129,7 +129,7 @@ namespace Shared
         /// </summary>
         private static void AddTasksToVisit(SQLiteConnection db, List<DBBaseTask> tasksToAdd, int dbvisitId)
         {
-            if ((db).IsInTransaction == false)
+            if (db.IsInTransaction == false)
             {
                 throw new InvalidOperationException("Invalid Call: Die Datenbank muss sich in einer Transaktion befinden.");
             }
@@ -241,29 +241,29 @@ namespace Shared
 
         private static void AddTestData(SQLiteConnection db, int dbVisitId)
         {
-            if ((db).IsInTransaction == false)
+            if (db.IsInTransaction == false)
             {
                 throw new InvalidOperationException("must be run in a transaction");
             }
 
 
             var visit = db.Table<DBVisit>().Where(x => x.dbVisitId == dbVisitId).First();
-            var job = ((db.Table<DBJob>().Where(x => x.jobId == visit.jobId).First()));
+            var job = db.Table<DBJob>().Where(x => x.jobId == visit.jobId).First();
 
 
-            if (((db.Table<DBBaseTask>().Where(x => x.taskId == "TestQuestions").Count())) == 0)
+            if (db.Table<DBBaseTask>().Where(x => x.taskId == "TestQuestions").Count() == 0)
             {
                 var newTask = new DBBaseTask { taskId = "TestQuestions", taskDescription = "TestQuestions", taskName = "TestQuestions", taskType = "question" };
                 db.Insert(newTask);
             }
             var testTask = db.Table<DBBaseTask>().Where(x => x.taskId == "TestQuestions").First();
 
-            if ((db.Table<DBJobTasks>().Where(jt => jt.jobId == visit.jobId && jt.taskId == "TestQuestions").Count()) == 0)
+            if (db.Table<DBJobTasks>().Where(jt => jt.jobId == visit.jobId && jt.taskId == "TestQuestions").Count() == 0)
             {
                 var jt = new DBJobTasks { jobId = visit.jobId, projectId = job.projectId, taskId = "TestQuestions" };
                 db.Insert(jt);
             }
-            if ((db.Table<DBVisitTypeTask>().Where(x => x.projectId == job.projectId && x.taskId == "TestQuestions" && x.visitTypeId == visit.visitTypeId).Count()) == 0)
+            if (db.Table<DBVisitTypeTask>().Where(x => x.projectId == job.projectId && x.taskId == "TestQuestions" && x.visitTypeId == visit.visitTypeId).Count() == 0)
             {
                 var vt_jt = new DBVisitTypeTask { projectId = job.projectId, taskId = "TestQuestions", visitTypeId = visit.visitTypeId };
                 db.Insert(vt_jt);
@@ -271,7 +271,7 @@ namespace Shared
 
             string testCategoryName = "TestCategory-";
 
-            if ((db.Table<DBQuestionCategory>().Where(x => x.taskId == "TestQuestions").Count()) == 0)
+            if (db.Table<DBQuestionCategory>().Where(x => x.taskId == "TestQuestions").Count() == 0)
             {
                 for (int i = 0; i < 5; i++)
                 {
@@ -315,7 +315,7 @@ namespace Shared
                             }
                             else if (qtype == QuestionType.Decimal)
                             {
-                                float minnr = (float)DateTime.Now.Hour;
+                                float minnr = DateTime.Now.Hour;
                                 float maxnr = minnr + DateTime.Now.Minute;
 
                                 newQuest.numberMinValue = minnr + 0.3;
@@ -637,8 +637,7 @@ namespace Shared
         public static int[] GetUnfinishedVisits()
         {
             var j = Constants.db.Table<DBVisit>().Where(v => v.finishedDate == null && v.isFinal == true);
-            int[] visits = j.ToList<DBVisit>().Select(x => x.dbVisitId).ToArray<int>();
-            return visits;
+            return j.ToList<DBVisit>().Select(x => x.dbVisitId).ToArray<int>();
         }
     }
 }
