@@ -43,7 +43,7 @@ namespace SyteNo
 
         JsonServiceClient client;
         ProgressDialog progDialog;
-        bool sendPhotosindependend = false;
+        bool sendPhotosIndependently = false;
         ISharedPreferences prefs;
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -301,7 +301,7 @@ namespace SyteNo
             await sendData("signs");
 
             //Besuche prüfen ob eine Finalisierung möglich ist.
-            bool b = await tryFinalizeVisits();
+            await tryFinalizeVisits();
 
             if (errorMessage != "")
             {
@@ -325,18 +325,18 @@ namespace SyteNo
             //Fotos senden
             if (isindependent)
             {
-                sendPhotosindependend = true;
+                sendPhotosIndependently = true;
             }
 
             await sendData("photos");
 
-            if (sendPhotosindependend)
+            if (sendPhotosIndependently)
             {
-                sendPhotosindependend = false;
+                sendPhotosIndependently = false;
             }
 
             //Besuche prüfen ob eine Finalisierung möglich ist.
-            bool b = await tryFinalizeVisits();
+            await tryFinalizeVisits();
 
             if (errorMessage != "")
             {
@@ -377,7 +377,7 @@ namespace SyteNo
             }
 
             var dir = new DirectoryInfo(imagesfolder);
-            var zipFilDir = new DirectoryInfo(zipFileFolder);
+            var zipFileDir = new DirectoryInfo(zipFileFolder);
 
             var allPhotosInFolder = dir.GetFiles();
 
@@ -429,7 +429,7 @@ namespace SyteNo
 
                                 wC.UploadFile(webUrl, "POST", zipFile);
 
-                                foreach (var cFile in zipFilDir.GetFiles())
+                                foreach (var cFile in zipFileDir.GetFiles())
                                 {
                                     if (File.Exists(cFile.FullName))
                                     {
@@ -476,7 +476,7 @@ namespace SyteNo
 
                             wC.UploadFile(webUrl, "POST", zipFile);
 
-                            foreach (var cFile in zipFilDir.GetFiles())
+                            foreach (var cFile in zipFileDir.GetFiles())
                             {
                                 if (File.Exists(cFile.FullName))
                                 {
@@ -692,7 +692,7 @@ namespace SyteNo
 
                 case "photos":
 
-                    if (sendPhotosindependend)
+                    if (sendPhotosIndependently)
                     {
                         visitsToSend = db.Query<DBVisit>(
                         "SELECT v.visitId, v.dbVisitId FROM DBVisit AS v INNER JOIN DBPhotoDescription AS dbPD ON v.dbVisitId = dbPD.dbVisitId WHERE dbPD.photoSentDate IS NULL GROUP BY v.visitId, v.dbVisitId");
@@ -702,7 +702,7 @@ namespace SyteNo
                       "SELECT v.visitId, v.dbVisitId FROM DBVisit AS v INNER JOIN DBPhotoDescription AS dbPD ON v.dbVisitId = dbPD.dbVisitId WHERE v.isFinal = 1 AND dbPD.photoSentDate IS NULL GROUP BY v.visitId, v.dbVisitId");
                     }
 
-                    sendDialog = ProgressDialog.Show(this, "", "Die Fotos werden gesendet...", true); ;
+                    sendDialog = ProgressDialog.Show(this, "", "Die Fotos werden gesendet...", true);
                     sendAlert.SetTitle("Fotos senden");
                     break;
             }
@@ -859,7 +859,7 @@ namespace SyteNo
                                         sendDialog.SetMessage(string.Format("Die Foto(s) zu Besuch {0} von {1} wird/werden gesendet...", ++visitNumber, visitsCount));
                                     });
 
-                                    if (!sendPhotosindependend)
+                                    if (!sendPhotosIndependently)
                                     {
                                         var wCheck = db.Query<DBWifiCheck>("SELECT * FROM DBWifiCheck WHERE dbVisitId = ?", visit.dbVisitId)
                                             .FirstOrDefault();

@@ -31,8 +31,8 @@ namespace SyteNo
         MyPagerAdapter pageAdapter;
         ViewPager pager;
         ImageButton imgsearch, imgjobhead, btnClearSearch;
-        bool isSartDate = false;
-        bool isAll = false, isOffen = false, isInBear = false, isNB = false, isErledgt = false;
+        bool isStartDate = false;
+        bool isAll = false, isOffen = false, isInBear = false, isNB = false, isErledigt = false;
         String projectId;
         Button btnAlle, btnOffen, btnInbear, btnNb, btnErledigt;
         LinearLayout linearJobFragments;
@@ -142,7 +142,7 @@ namespace SyteNo
                     isAll = true;
                     isOffen = false;
                     isNB = false;
-                    isErledgt = false;
+                    isErledigt = false;
                     isInBear = false;
                     GetAllJobsFromDB();
 
@@ -162,7 +162,7 @@ namespace SyteNo
                     isOffen = true;
                     isAll = false;
                     isNB = false;
-                    isErledgt = false;
+                    isErledigt = false;
                     isInBear = false;
 
                     ISharedPreferencesEditor _editor = prefs.Edit();
@@ -178,7 +178,7 @@ namespace SyteNo
                     ResetButtons();
                     btnErledigt.SetBackgroundDrawable(Resources.GetDrawable(Resource.Drawable.HeadOne3));
                     setTextColors("btnErledigt");
-                    isErledgt = true;
+                    isErledigt = true;
                     isAll = false;
                     isOffen = false;
                     isInBear = false;
@@ -199,7 +199,7 @@ namespace SyteNo
                     isInBear = true;
                     isAll = false;
                     isOffen = false;
-                    isErledgt = false;
+                    isErledigt = false;
                     isNB = false;
 
                     ISharedPreferencesEditor _editor = prefs.Edit();
@@ -222,7 +222,7 @@ namespace SyteNo
 
                     isAll = false;
                     isOffen = false;
-                    isErledgt = false;
+                    isErledigt = false;
                     isInBear = false;
 
                     pager.SetCurrentItem(3, true);
@@ -248,7 +248,6 @@ namespace SyteNo
                     txtEndDate.Text = "";
                     endDateStatic = null;
                     edtxtmarkt.Text = "";
-                    var _dbFTS = Constants.db;
                     ISharedPreferencesEditor filterPrefs = prefs.Edit();
                     filterPrefs.PutString("filterText", "");
                     filterPrefs.PutString("filterStart", "");
@@ -280,7 +279,7 @@ namespace SyteNo
                     {
                         pager.SetCurrentItem(3, true);
                     }
-                    else if (isErledgt)
+                    else if (isErledigt)
                     {
                         pager.SetCurrentItem(4, true);
                     }
@@ -292,7 +291,6 @@ namespace SyteNo
 
                 imgsearch.Click += delegate
                 {
-                    var _dbFTS = Constants.db;
                     ISharedPreferencesEditor filterPrefs = prefs.Edit();
                     filterPrefs.PutString("filterText", edtxtmarkt.Text);
                     filterPrefs.PutString("filterStart", startDateStatic.ToString());
@@ -331,7 +329,7 @@ namespace SyteNo
                         filterPrefs.Commit();
                         pager.SetCurrentItem(3, true);
                     }
-                    else if (isErledgt)
+                    else if (isErledigt)
                     {
                         filterPrefs.PutString("filterSelectedTab", "isErledgt");
                         filterPrefs.Commit();
@@ -389,7 +387,7 @@ namespace SyteNo
                 isAll = true;
                 isOffen = false;
                 isNB = false;
-                isErledgt = false;
+                isErledigt = false;
                 isInBear = false;
             }
             else if (currentItem == 1)
@@ -399,7 +397,7 @@ namespace SyteNo
                 isAll = false;
                 isOffen = true;
                 isNB = false;
-                isErledgt = false;
+                isErledigt = false;
                 isInBear = false;
             }
             else if (currentItem == 2)
@@ -409,7 +407,7 @@ namespace SyteNo
                 isAll = false;
                 isOffen = false;
                 isNB = false;
-                isErledgt = false;
+                isErledigt = false;
                 isInBear = true;
             }
             else if (currentItem == 3)
@@ -419,7 +417,7 @@ namespace SyteNo
                 isAll = false;
                 isOffen = false;
                 isNB = true;
-                isErledgt = false;
+                isErledigt = false;
                 isInBear = false;
             }
             else if (currentItem == 4)
@@ -429,7 +427,7 @@ namespace SyteNo
                 isAll = false;
                 isOffen = false;
                 isNB = false;
-                isErledgt = true;
+                isErledigt = true;
                 isInBear = false;
             }
         }
@@ -452,12 +450,12 @@ namespace SyteNo
                          {
                              if (!string.IsNullOrEmpty(lstDbVisit.visitId))
                              {
-                                 Shared.LanvidorUpdateService.FinalizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
+                                 Shared.LanvidorUpdateService.FinalizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId);
                              }
                              else
                              {
                                  Shared.LanvidorUpdateService.AddNewVisit(lstDbVisit.dbVisitId);
-                                 Shared.LanvidorUpdateService.FinalizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId + "");
+                                 Shared.LanvidorUpdateService.FinalizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId);
                              }
 
                          }
@@ -503,29 +501,27 @@ namespace SyteNo
         private void StartDateCalendar()
         {
             ShowDialog(DATE_DIALOG_ID);
-            isSartDate = true;
+            isStartDate = true;
         }
 
         private void EndDateCalendar()
         {
             ShowDialog(DATE_DIALOG_ID);
-            isSartDate = false;
+            isStartDate = false;
         }
 
         void OnDateSet(object sender, DatePickerDialog.DateSetEventArgs e)
         {
             DateTime datetimeval = e.Date;
             date = datetimeval.Add(DateTime.Now.TimeOfDay);
-            if (isSartDate)
+            if (isStartDate)
             {
-                date.ToString("dd.MM.yyyy");
                 txtStartDate.Text = date.ToString("dd.MM.yyyy");
                 startDateStatic = date;
                 txtEndDate.Text = "";
             }
             else
             {
-                date.ToString("dd.MM.yyyy");
                 if (!string.IsNullOrEmpty(txtStartDate.Text) && startDateStatic != null)
                 {
                     if (DateTime.Compare(date, (DateTime)startDateStatic) < 0)
@@ -623,7 +619,7 @@ namespace SyteNo
 
             if (filterText != "")
             {
-                edtxtmarkt.Text = filterText.ToString();
+                edtxtmarkt.Text = filterText;
                 checkVal = true;
             }
             if (filterStart != "")
@@ -674,7 +670,7 @@ namespace SyteNo
                 else if (filterSelectedTab == "isErledgt")
                 {
                     ResetButtons();
-                    isErledgt = true;
+                    isErledigt = true;
                     btnErledigt.SetBackgroundDrawable(Resources.GetDrawable(Resource.Drawable.HeadOne3));
                     setTextColors("btnErledigt");
                     pager.SetCurrentItem(4, true);
@@ -700,30 +696,30 @@ namespace SyteNo
             this.Finish();
         }
 
-        private void setTextColors(String blackButton)
+        private void setTextColors(String selectedButton)
         {
             Button[] lstButtons = new Button[] { btnAlle, btnErledigt, btnInbear, btnOffen, btnNb };
             foreach (Button btn in lstButtons)
             {
                 btn.SetTextColor(new Color(0, 0, 0));
             }
-            if (blackButton == "btnAlle")
+            if (selectedButton == "btnAlle")
             {
                 btnAlle.SetTextColor(new Color(255, 255, 255));
             }
-            else if (blackButton == "btnErledigt")
+            else if (selectedButton == "btnErledigt")
             {
                 btnErledigt.SetTextColor(new Color(255, 255, 255));
             }
-            else if (blackButton == "btnInbear")
+            else if (selectedButton == "btnInbear")
             {
                 btnInbear.SetTextColor(new Color(255, 255, 255));
             }
-            else if (blackButton == "btnOffen")
+            else if (selectedButton == "btnOffen")
             {
                 btnOffen.SetTextColor(new Color(255, 255, 255));
             }
-            else if (blackButton == "btnNb")
+            else if (selectedButton == "btnNb")
             {
                 btnNb.SetTextColor(new Color(255, 255, 255));
             }

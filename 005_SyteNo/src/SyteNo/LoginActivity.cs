@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading;
 using Android.App;
 using Android.Content;
@@ -78,7 +79,7 @@ namespace SyteNo
                 }
                 catch (Exception ex)
                 {
-                    string message = ex is WebServiceException && ((WebServiceException)ex).StatusCode == 401
+                    string message = ex is WebServiceException && ((WebServiceException)ex).StatusCode == (int)HttpStatusCode.Unauthorized
                         ? "Benutzername oder Passwort ist falsch."
                         : "Die Daten konnten nicht geladen werden: " + ex.Message;
                     editor.PutString("password", "");

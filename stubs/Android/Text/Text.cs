@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Text (HTML text without its tags, spans).
+// Stand-in for Mono.Android: Android.Text (HTML text without its tags).
 using System.Text.RegularExpressions;
 using Java.Lang;
 
@@ -8,11 +8,6 @@ namespace Android.Text
     {
     }
 
-    public enum SpanTypes
-    {
-        ExclusiveExclusive = 33
-    }
-
     public class SpannableString : ISpanned
     {
         readonly string text;
@@ -20,15 +15,6 @@ namespace Android.Text
         public SpannableString(string text)
         {
             this.text = text;
-        }
-
-        public int Length()
-        {
-            return text.Length;
-        }
-
-        public void SetSpan(object what, int start, int end, SpanTypes flags)
-        {
         }
 
         public override string ToString()
@@ -43,12 +29,5 @@ namespace Android.Text
         {
             return new SpannableString(System.Net.WebUtility.HtmlDecode(Regex.Replace(source, "<[^>]*>", "")));
         }
-    }
-}
-
-namespace Android.Text.Style
-{
-    public class UnderlineSpan
-    {
     }
 }

@@ -22,7 +22,6 @@ using Android.Preferences;
 using Android.Telephony;
 using Android.Net;
 using Android.Content.PM;
-using Android.Text.Style;
 using Android.Text;
 
 using Android.Views.Animations;
@@ -192,9 +191,6 @@ namespace SyteNo.Classfiles.Jobs
                 //Bind Address
                 if (!string.IsNullOrEmpty(currentStore.address))
                 {
-                    SpannableString address1 = new SpannableString(currentStore.address);
-                    address1.SetSpan(new UnderlineSpan(), 0, address1.Length(), 0);
-
                     txtAddress.TextFormatted = Html.FromHtml("Adresse: <u>" + currentStore.address + "</u>");
                 }
                 //Bind Infos
@@ -266,7 +262,7 @@ namespace SyteNo.Classfiles.Jobs
 
                 txtTelephone.Click += (object sender, EventArgs args) =>
                 {
-                    string uriString = txtTelephone.Text.ToString().Trim();
+                    string uriString = txtTelephone.Text.Trim();
                     uriString = uriString.Replace("Telefon: ", "tel:");
                     // Perform action on clicks
 
@@ -276,7 +272,7 @@ namespace SyteNo.Classfiles.Jobs
 
                 txtAddress.Click += (object sender, EventArgs args) =>
                 {
-                    string uriString = txtAddress.Text.ToString().Trim();
+                    string uriString = txtAddress.Text.Trim();
                     uriString = uriString.Replace("Adresse: ", "");
                     uriString = uriString + ", " + txtOrt.Text.Replace("Ort: ", "");
 
@@ -436,7 +432,7 @@ namespace SyteNo.Classfiles.Jobs
         {
             // edit visit
             Intent intent = new Intent(this, typeof(TasksActivity));
-            intent.PutExtra("jobId", jobId.ToString());
+            intent.PutExtra("jobId", jobId);
             intent.PutExtra("visitId", dbVisitId.ToString());
             this.StartActivity(intent);
         }
