@@ -4,7 +4,6 @@ using System.Threading;
 using Android.Host;
 using Shared;
 using SyteNo.Classfiles.SQLite;
-using SyteNo.ClassFiles.SQLite;
 using Xunit;
 
 namespace SyteNo.Tests

@@ -5,7 +5,6 @@ using SyteNo;
 using SyteNo.Classfiles;
 using SyteNo.Classfiles.Project;
 using SyteNo.Classfiles.SQLite;
-using SyteNo.ClassFiles.SQLite;
 using ServiceStack.ServiceClient.Web;
 using SQLite;
 using System.Text;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SQLite;
 using SyteNo;
 using SyteNo.Classfiles.SQLite;
-using SyteNo.ClassFiles.SQLite;
 using System.IO;
 using Shared;
 using Android.Telephony;

@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace SyteNo.ClassFiles.SQLite
+namespace SyteNo.Classfiles.SQLite
 {
     public class DBQuestionVisible
     {
