@@ -1335,9 +1335,9 @@ namespace Shared
                     {
                         conn.BeginTransaction();
 
-                        var localSignTask = client.Get(new GetAllSignTaskResults());
-                        var localPhotoTask = client.Get(new GetAllPhotoTaskResults());
-                        var localQuestionTask = client.Get(new GetAllQuestionTaskResults());
+                        var serverSignTaskResults = client.Get(new GetAllSignTaskResults());
+                        var serverPhotoTaskResults = client.Get(new GetAllPhotoTaskResults());
+                        var serverQuestionTaskResults = client.Get(new GetAllQuestionTaskResults());
                         var dbVisitTypes = conn.Query<DBVisitType>("select * from DBVisitType");
                         var dbVisits = conn.Query<DBVisit>("select * from DBVisit");
                         var dbQuestions = conn.Table<DBQuestion>().ToList();
@@ -1450,7 +1450,7 @@ namespace Shared
 
                             //setVisitToDone Synchronisierung -> keine weitere Bearbeitung möglich
                             //SignTask - DbVisitTask SignTask TaskId in DBSignTask bzw. qJobFind.degerTag = -1 => signTask
-                            foreach (var signtask in localSignTask.Where(x => x.visitId == v.visitId))
+                            foreach (var signtask in serverSignTaskResults.Where(x => x.visitId == v.visitId))
                             {
                                 if (conn.Query<DBVisitTasks>
                                     ("select * from DBVisitTasks where visitId = ? AND taskType = 'sign' AND taskId = ?",
@@ -1475,22 +1475,22 @@ namespace Shared
                             }
 
                             //Photo-DbVisitTask      TAskid in DBPhoto-/questioncategory bzw qJobFind.typ = photo || question_photo
-                            foreach (var photoTask in localPhotoTask.Where(x => x.visitId == v.visitId))
+                            foreach (var photoTask in serverPhotoTaskResults.Where(x => x.visitId == v.visitId))
                             {
                                 if (conn.Query<DBVisitTasks>
                                     ("select * from DBVisitTasks where visitId = ? and taskType='photo' and taskId=?",
                                     v.visitId, photoTask.taskId).Count <= 0)
                                 {
-                                    var dbVispPhotoTask = conn.Query<DBBaseTask>("select * from DBBaseTask where taskId = ?", photoTask.taskId).FirstOrDefault();
-                                    if (dbVispPhotoTask != null)
+                                    var dbPhotoTask = conn.Query<DBBaseTask>("select * from DBBaseTask where taskId = ?", photoTask.taskId).FirstOrDefault();
+                                    if (dbPhotoTask != null)
                                     {
                                         var vt = new DBVisitTasks();
                                         vt.dbVisitId = finishedVisit.dbVisitId.ToString();
                                         vt.jobId = finishedVisit.jobId;
                                         vt.isTaskDone = true;
                                         vt.taskType = "photo";
-                                        vt.taskName = dbVispPhotoTask.taskName;
-                                        vt.taskDescription = dbVispPhotoTask.taskDescription;
+                                        vt.taskName = dbPhotoTask.taskName;
+                                        vt.taskDescription = dbPhotoTask.taskDescription;
                                         vt.taskId = photoTask.taskId;
                                         vt.isTaskUploaded = true;
                                         vt.isTaskDownloaded = true;
@@ -1499,23 +1499,23 @@ namespace Shared
                                 }
                             }
 
-                            foreach (var questionTask in localQuestionTask.Where(x => x.visitId == v.visitId))
+                            foreach (var questionTask in serverQuestionTaskResults.Where(x => x.visitId == v.visitId))
                             {
                                 if (conn.Query<DBVisitTasks>
                                     ("select * from DBVisitTasks where visitId = ? and taskType='question' and taskId=?",
                                     v.visitId, questionTask.taskId).Count <= 0)
                                 {
-                                    var dbVisitQuestionTask = conn.Query<DBBaseTask>("select * from DBBaseTask where taskId = ?", questionTask.taskId).FirstOrDefault();
-                                    if (dbVisitQuestionTask != null)
+                                    var dbQuestionTask = conn.Query<DBBaseTask>("select * from DBBaseTask where taskId = ?", questionTask.taskId).FirstOrDefault();
+                                    if (dbQuestionTask != null)
                                     {
                                         var vt = new DBVisitTasks();
                                         vt.dbVisitId = finishedVisit.dbVisitId.ToString();
                                         vt.jobId = finishedVisit.jobId;
                                         vt.isTaskDone = true;
                                         vt.taskType = "question";
-                                        vt.taskName = dbVisitQuestionTask.taskName;
-                                        vt.taskDescription = dbVisitQuestionTask.taskDescription;
-                                        vt.taskId = dbVisitQuestionTask.taskId;
+                                        vt.taskName = dbQuestionTask.taskName;
+                                        vt.taskDescription = dbQuestionTask.taskDescription;
+                                        vt.taskId = dbQuestionTask.taskId;
                                         vt.isTaskUploaded = true;
                                         vt.isTaskDownloaded = true;
                                         conn.Insert(vt);

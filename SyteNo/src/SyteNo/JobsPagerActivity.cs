@@ -446,16 +446,16 @@ namespace SyteNo
                  {
                      try
                      {
-                         foreach (DBVisit lstDbVisit in lstDbVisits)
+                         foreach (DBVisit dbVisit in lstDbVisits)
                          {
-                             if (!string.IsNullOrEmpty(lstDbVisit.visitId))
+                             if (!string.IsNullOrEmpty(dbVisit.visitId))
                              {
-                                 Shared.LanvidorUpdateService.FinalizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId);
+                                 Shared.LanvidorUpdateService.FinalizeVisit(dbVisit.dbVisitId.ToString(), dbVisit.jobId);
                              }
                              else
                              {
-                                 Shared.LanvidorUpdateService.AddNewVisit(lstDbVisit.dbVisitId);
-                                 Shared.LanvidorUpdateService.FinalizeVisit(lstDbVisit.dbVisitId.ToString(), lstDbVisit.jobId);
+                                 Shared.LanvidorUpdateService.AddNewVisit(dbVisit.dbVisitId);
+                                 Shared.LanvidorUpdateService.FinalizeVisit(dbVisit.dbVisitId.ToString(), dbVisit.jobId);
                              }
 
                          }

@@ -69,7 +69,7 @@ namespace SyteNo.Classfiles.Jobs
         /// </summary>
         private TextView txtOrt;
         private List<DBVisit> visits;
-        private ImageButton imgjobhead;
+        private ImageButton btnHome;
         public string JobId { get; set; }
         public string StoreId { get; set; }
         public string ProjectId { get; set; }
@@ -222,8 +222,8 @@ namespace SyteNo.Classfiles.Jobs
                 btnStammdaten.SetBackgroundDrawable(this.Resources.GetDrawable(Resource.Drawable.tab_left_select));
 
                 // Button Home
-                imgjobhead = FindViewById<ImageButton>(Resource.Id.btnHome);
-                imgjobhead.Click += (a, b) =>
+                btnHome = FindViewById<ImageButton>(Resource.Id.btnHome);
+                btnHome.Click += (a, b) =>
                 {
                     Intent intent = new Intent(this, typeof(JobsPagerActivity));
 
